@@ -1,8 +1,6 @@
 using System;
 using System.Web.Security;
 using System.Configuration;
-using CrystalDecisions.CrystalReports.Engine;
-using CrystalDecisions.Shared;
 using System.Data;
 using System.Data.SqlClient;
 using System.Net.Mail; 

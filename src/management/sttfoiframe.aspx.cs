@@ -375,19 +375,5 @@ public partial class management_sttfoiframe : System.Web.UI.Page
             File.Delete((string)ViewState["path"]);
         }
     }
-    protected ASP.global_asax ApplicationInstance
-    {
-        get
-        {
-            return this.Context.ApplicationInstance as ASP.global_asax;
-        }
-    }
-    protected new DefaultProfile Profile
-    {
-        get
-        {
-            return this.Context.Profile as DefaultProfile;
-        }
-    }
 
 }

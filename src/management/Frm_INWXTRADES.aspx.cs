@@ -24,24 +24,8 @@ public partial class management_Frm_INWXTRADES : System.Web.UI.Page, System.Web.
     GenericMethod oGenericMethod;
 
     #region Constant Variable Inhitition
-    [System.Web.UI.PersistenceModeAttribute(System.Web.UI.PersistenceMode.Attribute)]
-    protected System.Web.Profile.DefaultProfile Profile
-    {
-        get
-        {
-            return ((System.Web.Profile.DefaultProfile)(this.Context.Profile));
-        }
-    }
     #endregion
     #region Constant Variable Inhitition
-    [System.Web.UI.PersistenceModeAttribute(System.Web.UI.PersistenceMode.Attribute)]
-    protected ASP.global_asax ApplicationInstance
-    {
-        get
-        {
-            return ((ASP.global_asax)(this.Context.ApplicationInstance));
-        }
-    }
     #endregion
     #endregion
     #region PageloadEvent

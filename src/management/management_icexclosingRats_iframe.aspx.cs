@@ -9,8 +9,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
 using System.IO;
-using CrystalDecisions.CrystalReports.Engine;
-using CrystalDecisions.Shared;
 public partial class management_icexclosingRats_iframe : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionState 
 {
     FileInfo FIICXCSV;

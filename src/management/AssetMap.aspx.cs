@@ -9,20 +9,6 @@ public partial class management_AssetMap : System.Web.UI.Page
     private DBEngine oDBEngine = new DBEngine(string.Empty);
     private DataTable dt = new DataTable();
     private DataSet ds = new DataSet();
-    protected DefaultProfile Profile
-    {
-        get
-        {
-            return (DefaultProfile)this.Context.Profile;
-        }
-    }
-    protected global_asax ApplicationInstance
-    {
-        get
-        {
-            return (global_asax)this.Context.ApplicationInstance;
-        }
-    }
     GenericMethod OGM;
     protected void Page_preinit(object sender, EventArgs e)
     {

@@ -10,11 +10,7 @@ using System.Web.UI.HtmlControls;
 using BusinessLogicLayer;
 using System.Data.OleDb;
 using System.Data.SqlClient;
-using EntityLayer.CommonELS;
 using System.Collections.Generic;
-using Selvetia.REPORTENGINE;
-using CrystalDecisions.Shared;
-using CrystalDecisions.CrystalReports.Engine;
 
 public partial class management_Trade_Processingiframe : System.Web.UI.Page, System.Web.UI.ICallbackEventHandler
 {
@@ -30,18 +26,7 @@ public partial class management_Trade_Processingiframe : System.Web.UI.Page, Sys
     #endregion
 
 
-    protected System.Web.Profile.DefaultProfile Profile
-    {
-        get { return (System.Web.Profile.DefaultProfile)this.Context.Profile; }
-    }
 
-    protected ASP.global_asax ApplicationInstance
-    {
-        get
-        {
-            return (ASP.global_asax)this.Context.ApplicationInstance;
-        }
-    }
 
     protected void Page_PreInit(object sender, EventArgs e)
     {

@@ -10,20 +10,6 @@ public partial class management_OfflineClient_POADetail : System.Web.UI.Page
         // Convert.ToInt32 gives 0 when "KeyVal" is missing from the session.
         ID = Convert.ToInt32(HttpContext.Current.Session["KeyVal"]);
     }
-    protected DefaultProfile Profile
-    {
-        get
-        {
-            return (DefaultProfile)this.Context.Profile;
-        }
-    }
-    protected global_asax ApplicationInstance
-    {
-        get
-        {
-            return (global_asax)this.Context.ApplicationInstance;
-        }
-    }
     protected override void OnPreInit(EventArgs e)
     {
         // A request with id "ADD" has no record to show yet, so every detail tab is hidden on the

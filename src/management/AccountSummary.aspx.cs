@@ -13,20 +13,6 @@ public partial class management_AccountSummary : System.Web.UI.Page
     DataTable DT = new DataTable();
     DBEngine oDBEngine=new DBEngine(ConfigurationManager.AppSettings["DBConnectionDefault"]);
     DBEngine aDBEngine = new DBEngine(string.Empty);
-    protected DefaultProfile Profile
-    {
-        get
-        {
-            return (DefaultProfile)this.Context.Profile;
-        }
-    }
-    protected global_asax ApplicationInstance
-    {
-        get
-        {
-            return (global_asax)this.Context.ApplicationInstance;
-        }
-    }
     protected void Page_PreInit(object sender, EventArgs e)
     {
         // The page access check runs on the first request only, not on postbacks.

@@ -49,18 +49,4 @@ public partial class management_frmNsdlCalendar_Show : System.Web.UI.Page
         }
     }
 
-    protected ASP.global_asax ApplicationInstance
-    {
-        get
-        {
-            return this.Context.ApplicationInstance as ASP.global_asax;
-        }
-    }
-    protected new DefaultProfile Profile
-    {
-        get
-        {
-            return this.Context.Profile as DefaultProfile;
-        }
-    }
 }

@@ -17,18 +17,4 @@ public partial class management_ICXContracts_iframe : System.Web.UI.Page
     {
 
     }
-    protected ASP.global_asax ApplicationInstance
-    {
-        get
-        {
-            return this.Context.ApplicationInstance as ASP.global_asax;
-        }
-    }
-    protected new DefaultProfile Profile
-    {
-        get
-        {
-            return this.Context.Profile as DefaultProfile;
-        }
-    }
 }

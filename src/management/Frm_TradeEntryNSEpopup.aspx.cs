@@ -18,24 +18,8 @@ public partial class management_tradeentryNSEpopup : System.Web.UI.Page, System.
     DataTable dtReport = new DataTable();
 
     #region Constant Variable Inhitition
-    [System.Web.UI.PersistenceModeAttribute(System.Web.UI.PersistenceMode.Attribute)]
-    protected System.Web.Profile.DefaultProfile Profile
-    {
-        get
-        {
-            return ((System.Web.Profile.DefaultProfile)(this.Context.Profile));
-        }
-    }
     #endregion
     #region Constant Variable Inhitition
-    [System.Web.UI.PersistenceModeAttribute(System.Web.UI.PersistenceMode.Attribute)]
-    protected ASP.global_asax ApplicationInstance
-    {
-        get
-        {
-            return ((ASP.global_asax)(this.Context.ApplicationInstance));
-        }
-    }
     #endregion
     #region PreInit Event
     protected void Page_PreInit(object sender, EventArgs e)
