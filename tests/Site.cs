@@ -9,14 +9,16 @@ using System.Text.RegularExpressions;
 using Npgsql;
 using Xunit;
 
-// Starts the whole stack once (start.sh) and stops it after the last test.
+// Starts the whole stack once (start.sh) and stops it after the last test; with BACKOFFICE_RUNNING=1
+// the tests use a stack that is already started.
 public sealed class Stack : IDisposable
 {
     public static readonly string Root = FindRoot();
     public const string BaseUrl = "http://127.0.0.1:8080/";
+    static readonly bool Running = Environment.GetEnvironmentVariable("BACKOFFICE_RUNNING") == "1";
 
-    public Stack() { Run("start.sh"); }
-    public void Dispose() { Run("start.sh", "stop"); }
+    public Stack() { if (!Running) Run("start.sh"); }
+    public void Dispose() { if (!Running) Run("start.sh", "stop"); }
 
     static string FindRoot()
     {
