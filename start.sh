@@ -16,13 +16,13 @@ stop() {
 stop; [ "$1" = stop ] && exit 0
 mkdir -p "$RUN_DIR" /tmp/backoffice-csv
 chmod 777 /tmp/backoffice-csv
-[ -f "$ROOT/src/bin/DevExpress.Web.dll" ] && [ -f "$ROOT/stubs/SqlServer/bin/Release/net10.0/SqlServer.dll" ] || bash "$ROOT/build.sh"
+[ -f "$ROOT/stubs/SqlServer/bin/Release/net10.0/SqlServerStandIn.dll" ] || bash "$ROOT/build.sh"
 
 PGVER=$(ls /etc/postgresql | sort -n | tail -1)
 pg_ctlcluster "$PGVER" main status >/dev/null 2>&1 || pg_ctlcluster "$PGVER" main start
 bash "$ROOT/db/load.sh" >"$RUN_DIR/db.log" 2>&1 || { cat "$RUN_DIR/db.log"; exit 1; }
 
-dotnet "$ROOT/stubs/SqlServer/bin/Release/net10.0/SqlServer.dll" >"$RUN_DIR/sqlserver.log" 2>&1 &
+dotnet "$ROOT/stubs/SqlServer/bin/Release/net10.0/SqlServerStandIn.dll" >"$RUN_DIR/sqlserver.log" 2>&1 &
 echo $! >"$RUN_DIR/sqlserver.pid"
 
 # Mono's ASP.NET writes its compiled pages under the temp folder; MONO_IOMAP lets paths with backslashes stay.
