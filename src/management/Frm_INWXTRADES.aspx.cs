@@ -155,7 +155,7 @@ public partial class management_Frm_INWXTRADES : System.Web.UI.Page, System.Web.
                         string dateTime = oDBEngine.GetDate().ToString("yyyyMMddHHmmss");
 
                         filename = "../ExportFiles/ServerDebugging/" + "Import_Pelnelor_Trades" + dateTime + ".txt";
-                        content = oGenericStoreProcedure.PrepareExecuteSpContent(procedureControlValue, "Import_Pelnelor_Trades");
+                        content = oGenericStoreProcedure.PrepareExecuteSpContent(procedureControlValue, procedureName);
                         oGenericMethod.WriteFile(content, filename, false);
                     }
 

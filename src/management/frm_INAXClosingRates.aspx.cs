@@ -81,7 +81,7 @@ DBEngine oDBEngine = new DBEngine(string.Empty);
                     {
                         string cDateTime = oDBEngine.GetDate().ToString("yyyyMMddHHmmss");
                         string sPath = "../ExportFiles/ServerDebugging/" + "Import_EDF_Trades" + cDateTime + ".txt";
-                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(procParam, "Import_EDF_Trades"), sPath, false);
+                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(procParam, "Import_INAXClosingRates"), sPath, false);
                     }
 
                     if (oDataSet.Tables.Count > 0)
