@@ -79,3 +79,7 @@ create or replace function tsql_todate(s text, style integer) returns timestamp 
     when 13 then to_timestamp(s, 'DD Mon YYYY HH24:MI:SS:MS')
     else s::timestamptz end::timestamp$$;
 create or replace function tsql_todate(timestamp, integer) returns timestamp language sql immutable as 'select $1';
+-- cast(x as int) truncates in T-SQL: the translation wraps x in tsql_trunc.
+create or replace function tsql_trunc(numeric) returns numeric language sql immutable as 'select trunc($1)';
+create or replace function tsql_trunc(double precision) returns double precision language sql immutable as 'select trunc($1)';
+create or replace function tsql_trunc(text) returns text language sql immutable as 'select $1';

@@ -26,7 +26,7 @@ sealed class Pg : IDisposable
     {
         var b = new NpgsqlConnectionStringBuilder(Environment.GetEnvironmentVariable("SQLSTANDIN_PG")
             ?? "Host=127.0.0.1;Port=5432;Database=backoffice;Username=backoffice;Password=backoffice");
-        b.Options ??= "-c DateStyle=ISO,MDY"; // T-SQL us_english reads '12/14/2025' as month/day
+        b.Options ??= "-c DateStyle=ISO,DMY"; // the site runs in en-GB: a British login reads '14/12/2025' as day/month
         return b.ConnectionString;
     }
 

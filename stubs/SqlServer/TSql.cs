@@ -167,7 +167,9 @@ static class TSql
                 if (d == 0 && t[i].K == K.Word && Lower(t[i]) == "as") asAt = i;
             }
             if (asAt < 0) return "cast(" + Sub(a, e) + ")";
-            return $"cast({Sub(a, asAt)} as {MapType(Text(t.GetRange(asAt + 1, e - asAt - 1)))})";
+            string to = MapType(Text(t.GetRange(asAt + 1, e - asAt - 1)));
+            // T-SQL truncates a decimal cast to an integer type; PostgreSQL rounds.
+            return Regex.IsMatch(to, "^(int|integer|bigint|smallint)$") ? $"cast(tsql_trunc({Sub(a, asAt)}) as {to})" : $"cast({Sub(a, asAt)} as {to})";
         }
         if (w == "convert" && args.Count >= 2)
         {
