@@ -178,7 +178,7 @@ public partial class management_frm_insurancecommissionslab_Add : System.Web.UI.
 
                 string updateField = "";
                 string getFrom = "";
-                string Id = "";
+                string Id = "0";
                 string updateField1 = "";
                 txtmaxt.Enabled = false;
                 updateField = " InsCommissionSlab_MaxAmount";
