@@ -198,6 +198,8 @@ public partial class management_OfflineClient_FirstHolder : System.Web.UI.Page
                     EditClientDataSet.ReadXml(xmlReader);
                 }
                 EditClient = EditClientDataSet.Tables["NsdlOfflineAccountNew"];
+                Session["DataInserted"] = EditClientDataSet;
+                Session["OfflineClient_XMLPATH"] = OfflineClient_XMLPATH;
 
                 // FIRST HOLDER
                 FirstHolderName.Text = EditClient.Rows[0]["NsdlOfflineAccount_FirstHolderName"].ToString();
