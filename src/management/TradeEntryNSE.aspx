@@ -27,7 +27,7 @@
 <body>
     <form id="form1" runat="server">
         <asp:ScriptManager ID="ScriptManager1" runat="server" />
-        <h3>Trade Entry - Sett No. <span id="spanSettNo"></span></h3>
+        <h3>Trade Entry - Sett No. <span id="spanSettNo"><%= Session["LastSettNo"] %></span></h3>
         <table cellpadding="3">
             <tr><td>Date</td><td><dxe:ASPxDateEdit ID="dtFor" runat="server" ClientInstanceName="dtFor" /></td>
                 <td><asp:Button ID="btn_Show" runat="server" Text="Show" OnClick="btn_Show_Click" />
