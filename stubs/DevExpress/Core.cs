@@ -13,6 +13,8 @@
 //   (data-cp attribute) onto the JS object and calls ClientSideEvents.EndCallback(s, e).
 //   The page's own __VIEWSTATE is not touched, as with DevExpress callbacks; the grid keeps its own
 //   state (filter row shown, edited row) in a hidden input inside its element.
+// - A combo that posts back shows its rendered choice again once the form is sent: when the answer is a
+//   file download the page stays, and a kept choice would re-raise SelectedIndexChanged on every callback.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -117,7 +119,7 @@ SetEnabled:function(b){this.inp().disabled=!b;},GetEnabled:function(){return !th
 PerformCallback:function(a){dx.cb(this,'CB:'+(a==null?'':a));},
 GetValue:function(){var v=this.inp().value;return v===''?null:v;},SetValue:function(v){this.inp().value=v==null?'':v;},
 GetText:function(){return this.inp().value;},SetText:function(t){this.inp().value=t==null?'':t;},GetInputElement:function(){return this.inp();},
-ch:function(n){var e=dx.fire(this,n||'TextChanged',{processOnServer:!!this.apb});dx.fire(this,'ValueChanged',{});if(e.processOnServer)__doPostBack(this.uid,'');}};
+ch:function(n){var e=dx.fire(this,n||'TextChanged',{processOnServer:!!this.apb});dx.fire(this,'ValueChanged',{});if(e.processOnServer)__doPostBack(this.uid,'');return e.processOnServer;}};
 dx.text=dx.base;
 dx.grid=dx.ext(dx.base,{DeleteRow:function(i){if(this.conf&&!confirm(this.conf))return;dx.cb(this,'DEL:'+i);},
 StartEditRow:function(i){dx.cb(this,'EDIT:'+i);},AddNewRow:function(){dx.cb(this,'NEW:');},UpdateEdit:function(){dx.cb(this,'UPD:');},
@@ -135,7 +137,7 @@ SetText:function(t){var i;for(i=this.GetItemCount()-1;i>=0;i--)if(this.GetItem(i
 AddItem:function(t,v){var s=this.inp();s.add(new Option(t,v==null?t:v));return this.GetItemCount()-1;},
 ClearItems:function(){var s=this.inp();s.options.length=this.ph();this.sync();},
 sync:function(){this.GetMainElement().querySelector('input').value=this.GetText();},
-ch:function(){this.sync();dx.base.ch.call(this,'SelectedIndexChanged');}});
+ch:function(){this.sync();var c=this;if(dx.base.ch.call(this,'SelectedIndexChanged'))setTimeout(function(){var s=c.inp(),o=[].filter.call(s.options,function(o){return o.defaultSelected;})[0];s.selectedIndex=o?o.index:-1;c.sync();});}});
 dx.fd=function(d,f){var M=['Jan','Feb','Mar','Apr','May','Jun','Jul','Aug','Sep','Oct','Nov','Dec'],p=function(n){return (n<10?'0':'')+n;};
 return f.replace(/yyyy|yy|MMMM|MMM|MM|M|dd|d|HH|H|mm|ss/g,function(t){switch(t){case'yyyy':return d.getFullYear();case'yy':return p(d.getFullYear()%100);
 case'MMMM':case'MMM':return M[d.getMonth()];case'MM':return p(d.getMonth()+1);case'M':return d.getMonth()+1;case'dd':return p(d.getDate());case'd':return d.getDate();
