@@ -74,7 +74,8 @@ public class ImportTests
         Assert.True(done.Has("10-Dec-2026") && done.Has($"V{Run}") && done.Has($"Q{Run}") && done.Has("HideShowGrid('2')"), done.Html);
         Assert.Equal("2", count("IMPRT"));
         Assert.Equal($"C{Run}", Db.Scalar($"select exchangetrades_customerid from trans_exchangetrades where exchangetrades_tradenumber = 'T{Run}1'"));
-        import(browser, "0", "0");
+        var again = Upload(browser, done, "BtnSave", Csv("OFDSelectFile", "tr" + Run + ".csv", trades)); // a second postback keeps the choices
+        Assert.True(again.Has(">Opening trades</option>") && again.Has(">Delete</option>"), again.Html);
         import(browser, "0", "1");
         Assert.Equal("2", count("IMPRT"));
         Assert.True(import(browser, "0", "2").Has("Trades Deleted Successfully !"));

@@ -249,23 +249,25 @@ public class ASPxComboBox : ASPxEditBase, IPostBackEventHandler
 
     protected override object SaveViewState()
     {
-        var b = base.SaveViewState();
-        if (!itemsDirty) return b;
-        var a = new object[items.Count * 2];
-        for (int i = 0; i < items.Count; i++) { a[2 * i] = items[i].Text; a[2 * i + 1] = items[i].Value; }
+        var b = base.SaveViewState(); // may itself be a Pair (WebControl's), so always wrap it
+        object[] a = null;
+        if (itemsDirty)
+        {
+            a = new object[items.Count * 2];
+            for (int i = 0; i < items.Count; i++) { a[2 * i] = items[i].Text; a[2 * i + 1] = items[i].Value; }
+        }
         return new Pair(b, a);
     }
     protected override void LoadViewState(object state)
     {
-        if (state is Pair p)
+        var p = (Pair)state;
+        base.LoadViewState(p.First);
+        if (p.Second is object[] a)
         {
-            base.LoadViewState(p.First);
-            var a = (object[])p.Second ?? new object[0];
             items.Clear();
             for (int i = 0; i < a.Length; i += 2) items.Add(new ListEditItem((string)a[i], a[i + 1]));
             itemsDirty = true;
         }
-        else base.LoadViewState(state);
     }
 
     protected override void OnPreRender(EventArgs e) { Ensure(); base.OnPreRender(e); }
