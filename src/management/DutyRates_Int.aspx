@@ -4,6 +4,11 @@
 <head runat="server">
     <title>International Duty Rate</title>
     <script type="text/javascript" src="/js/common.js"></script>
+    <script type="text/javascript">
+        // Opened on its own rather than from the rate list: no list to refresh (opener) or popup to close (parent.editwin).
+        if (!window.opener) window.opener = { PopulateGrid: function () { } };
+        if (parent == window) var editwin = { close: function () { window.close(); } };
+    </script>
 </head>
 <body>
     <form id="form1" runat="server">

@@ -4,6 +4,10 @@
 <head runat="server"><title>SEBI Fee</title>
 <script type="text/javascript" src="/js/common.js"></script>
 <script type="text/javascript">
+// Opened on its own rather than in the fee list's popup: Save closes this window instead (parent.editwin).
+if (parent == window) var editwin = { close: function () { window.close(); } };
+</script>
+<script type="text/javascript">
 function show(id, on) { document.getElementById(id).style.display = on ? '' : 'none'; }
 function display() { show('trSegment', true); }
 function displayt() { show('trTaxAcc', true); }
