@@ -35,6 +35,6 @@ sed -e "s#@PORT@#$PORT#; s#@FCGI_PORT@#$FCGI_PORT#; s#@ROOT@#$ROOT/src#; s#@RUN_
 nginx -c "$RUN_DIR/nginx.conf" -p "$RUN_DIR" -g "pid $RUN_DIR/nginx.pid;"
 
 for i in $(seq 1 120); do
-  curl -s -o /dev/null "http://127.0.0.1:$PORT/SignIn.axd" && break; sleep 1
+  curl -sf -o /dev/null "http://127.0.0.1:$PORT/SignIn.axd" && break; sleep 1
 done
 echo "Back office at http://127.0.0.1:$PORT/"

@@ -22,22 +22,24 @@ public class AccountFeeTests
     [Fact]
     public void SebiFeeAddRefuseDuplicateEditAndCallbacks()
     {
-        string fee = Key + "F", tax = Key + "X", sub = Key + "S";
+        string fee = Key + "F", tax = Key + "X", plain = Key + "N";
         Db.Exec($@"insert into master_chargegroup (chargegroup_code, chargegroup_name, chargegroup_type) values ('{Key}', 'Group {Key}', '2');
-            insert into master_mainaccount (mainaccount_accountcode, mainaccount_name, mainaccount_subledgertype) values ('{fee}', 'Fee {Key}', 'Custom'), ('{tax}', 'Tax {Key}', 'None');
-            insert into master_subaccount (subaccount_mainacreferenceid, subaccount_code, subaccount_name) values ('{fee}', '{sub}', 'Sub {Key}')");
+            insert into master_mainaccount (mainaccount_accountcode, mainaccount_name, mainaccount_subledgertype) values ('{fee}', 'Fee {Key}', 'Custom'), ('{tax}', 'Tax {Key}', 'Custom'), ('{plain}', 'Plain {Key}', 'None');
+            insert into master_subaccount (subaccount_mainacreferenceid, subaccount_code, subaccount_name) values ('{fee}', '{Key}S', 'Sub {Key}'), ('{tax}', '{Key}T', 'Tax sub {Key}')");
         var b = new Browser(SignIn);
         var add = b.Get("management/management_fee.aspx?id=ADD");
         Assert.Equal("0|AccRel~Y", b.Post(add, F("__CALLBACKID", "__Page", "__CALLBACKPARAM", "AccRel~" + fee)).Html);
-        Assert.Equal("0|AccUnRel~N", b.Post(add, F("__CALLBACKID", "__Page", "__CALLBACKPARAM", "AccUnRel~" + tax)).Html);
+        Assert.Equal("0|AccUnRel~N", b.Post(add, F("__CALLBACKID", "__Page", "__CALLBACKPARAM", "AccUnRel~" + plain)).Html);
         Assert.Equal("0|Segment~N", b.Post(add, F("__CALLBACKID", "__Page", "__CALLBACKPARAM", "Segment~NONE")).Html);
-        Assert.Contains("Sub " + Key, b.PostBack(add, "ddlrsubacc", "CB:" + fee).Html);
+        Assert.Contains("Sub " + Key, b.PostBack(add, "ddlrsubacc", "CB:" + fee, F("ddlrmainacc", fee)).Html);
+        Assert.Contains("Tax sub " + Key, b.PostBack(add, "ddlunrsubacc", "CB:" + tax, F("ddlrmainacc", fee, "ddlunracc", tax)).Html);
 
+        // The sub-accounts picked in the lists that the callbacks filled are what is saved.
         var form = F("Dateedit", "01-04-2026", "txtrate", "0.0002", "ddltaxapp", "Yes", "ddlrmainacc", fee, "ddlunracc", tax,
-            "txtGroup", $"Group {Key}[{Key}]", "txtGroup_hidden", Key);
+            "ddlrsubacc", Key + "S", "ddlunrsubacc", Key + "T", "txtGroup", $"Group {Key}[{Key}]", "txtGroup_hidden", Key);
         b.Click(add, "btnSave", "Save", form);
         string where = $"from config_sebifee where sebifee_chargegroupid = '{Key}'";
-        Assert.Equal("0.000200|1|Yes|" + fee + "|" + tax, Db.Scalar($"select sebifee_rate || '|' || sebifee_exchangesegmentid || '|' || sebifee_stapplicable || '|' || sebifee_gnaccode || '|' || sebifee_gnaccodest {where}"));
+        Assert.Equal($"0.000200|1|Yes|{fee}|{Key}S|{tax}|{Key}T", Db.Scalar($"select sebifee_rate || '|' || sebifee_exchangesegmentid || '|' || sebifee_stapplicable || '|' || sebifee_gnaccode || '|' || sebifee_sbaccode || '|' || sebifee_gnaccodest || '|' || sebifee_sbaccodest {where}"));
 
         var again = b.Click(b.Get("management/management_fee.aspx?id=ADD"), "btnSave", "Save", form);
         Assert.Contains("ALERT('')", again.Html);

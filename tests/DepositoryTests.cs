@@ -82,18 +82,12 @@ public class DepositoryTests
     [Fact]
     public void FirstHolderLoadsAndSavesXmlFile()
     {
-        int key = Rnd.Next(100000, 999999);
-        string file = Path.Combine(Stack.Root, "src/Documents/NSDLOfflineClientXML", "1offlineClientID" + key + ".xml");
-        File.WriteAllText(file, "<NewDataSet><NsdlOfflineAccountNew><NsdlOfflineAccount_FirstHolderName>Asha Rao</NsdlOfflineAccount_FirstHolderName>"
-            + "<NsdlOfflineAccount_FirstHolderFatherHusbandName>Mohan Rao</NsdlOfflineAccount_FirstHolderFatherHusbandName><NsdlOfflineAccount_FirstHolderPAN>ABCDE1234F</NsdlOfflineAccount_FirstHolderPAN>"
-            + "<NsdlOfflineAccount_FirstHolderPOAMappingN>0</NsdlOfflineAccount_FirstHolderPOAMappingN><NsdlOfflineAccount_FirstHolderEmail>asha@example.com</NsdlOfflineAccount_FirstHolderEmail>"
-            + "<NsdlOfflineAccount_FirstHolderMobile>9800000000</NsdlOfflineAccount_FirstHolderMobile><NsdlOfflineAccount_FirstHolderSMSFacility>Y</NsdlOfflineAccount_FirstHolderSMSFacility>"
-            + "<NsdlOfflineAccount_FirstHolderAuthFlag>N</NsdlOfflineAccount_FirstHolderAuthFlag><NsdlOfflineAccount_FirstHolderPANFlag>Y</NsdlOfflineAccount_FirstHolderPANFlag>"
-            + "<NsdlOfflineAccount_FirstHolderNoNominationFlag>N</NsdlOfflineAccount_FirstHolderNoNominationFlag><NsdlOfflineAccount_FirstHolderAuthSignatoriesN>1</NsdlOfflineAccount_FirstHolderAuthSignatoriesN>"
-            + "</NsdlOfflineAccountNew></NewDataSet>");
+        // The client file shipped for the README's sign-in (userid 1, KeyVal 1); it is put back as it was.
+        string file = Path.Combine(Stack.Root, "src/Documents/NSDLOfflineClientXML", "1offlineClientID1.xml");
+        byte[] shipped = File.ReadAllBytes(file);
         try
         {
-            var b = new Browser(SignIn + key);
+            var b = new Browser(SignIn + "1");
             var page = b.Get("management/OfflineClient_FirstHolder.aspx");
             Assert.Equal("Asha Rao", page.Fields["FirstHolderName"]);
             Assert.Equal("Y", page.Fields["FirstHolderSMSFacility"]);
@@ -107,7 +101,7 @@ public class DepositoryTests
             var add = b.Get("management/OfflineClient_FirstHolder.aspx?id=ADD");
             Assert.True(add.Has("data-name=\"FirstHolder\"") && !add.Has("data-name=\"General\"") && !add.Has("data-name=\"Signature\""));
         }
-        finally { File.Delete(file); }
+        finally { File.WriteAllBytes(file, shipped); }
     }
 
     [Fact]

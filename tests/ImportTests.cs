@@ -3,13 +3,14 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Npgsql;
 using Xunit;
 
 // File imports: each test uploads a small CSV through the page, as a browser does.
 [Collection("stack")]
 public class ImportTests
 {
-    const string SignIn = "userid=1&LastCompany=COR0000001&LastFinYear=2026-2027&usersegid=1&userlastsegment=1&ExchangeSegmentID=1&LastSettNo=2026001N&userbranchHierarchy=1&KeyVal=1&ExpireDate=2027-03-31";
+    const string SignIn = "userid=1&LastCompany=COR0000001&LastFinYear=2026-2027&usersegid=1&userlastsegment=1&ExchangeSegmentID=1&LastSettNo=2026001N&userbranchHierarchy=1&KeyVal=1";
     static readonly string Run = Guid.NewGuid().ToString("N").Substring(0, 6).ToUpper();
 
     static Dictionary<string, (string, byte[])> Csv(string field, string name, string text) =>
@@ -23,6 +24,36 @@ public class ImportTests
 
     static bool Gone(string name) =>
         !System.IO.File.Exists(Path.Combine(Stack.Root, "src/Documents/CSV", name)) && !System.IO.File.Exists(Path.Combine("/tmp/backoffice-csv", name));
+
+    // Calls the trades import procedure as the page does, with a licence date of the caller's, and answers the first
+    // column of each of its result sets: the summary or message, the missing clients, the missing products.
+    static string[] ImportTrades(string csv, string expire, string locked = "1900-01-01", string reimport = "N", string delete = "N")
+    {
+        string file = "/tmp/backoffice-csv/trp" + Run + ".csv";
+        System.IO.File.WriteAllText(file, csv);
+        using var c = new NpgsqlConnection(Db.Conn);
+        c.Open();
+        using var tx = c.BeginTransaction();
+        var cursors = new List<string>();
+        using (var call = new NpgsqlCommand("select * from import_pelnelor_trades(@f, 1, 1, 'COR0000001', @l::timestamp, @e::timestamp, @r, @d)", c, tx))
+        {
+            call.Parameters.AddWithValue("f", file); call.Parameters.AddWithValue("l", locked); call.Parameters.AddWithValue("e", expire);
+            call.Parameters.AddWithValue("r", reimport); call.Parameters.AddWithValue("d", delete);
+            using var r = call.ExecuteReader();
+            while (r.Read()) cursors.Add(r.GetString(0));
+        }
+        var answers = cursors.Select(name =>
+        {
+            using var fetch = new NpgsqlCommand($"fetch all from \"{name}\"", c, tx);
+            using var r = fetch.ExecuteReader();
+            var rows = new List<string>();
+            while (r.Read()) rows.Add(Convert.ToString(r[0]));
+            return string.Join(",", rows);
+        }).ToArray();
+        tx.Commit();
+        System.IO.File.Delete(file);
+        return answers;
+    }
 
     [Fact]
     public void IcexContractsImport()
@@ -59,7 +90,7 @@ public class ImportTests
     }
 
     [Fact]
-    public void TradesImportReimportDeleteAndOpening()
+    public void TradesImportStopsAtTheLicenceCheckAndOpeningTradesImport()
     {
         Db.Exec($"insert into tbl_master_contact (cnt_internalid, cnt_firstname, cnt_ucc, cnt_branchid) values ('C{Run}', 'Client', 'U{Run}', 1)");
         Db.Exec($"insert into master_products (products_name, products_shortname, products_exchangesegmentid) values ('Trade {Run}', 'P{Run}', 1)");
@@ -68,25 +99,32 @@ public class ImportTests
         string count(string type) => Db.Scalar($"select count(*) from trans_exchangetrades where exchangetrades_transactiontype = '{type}' and exchangetrades_tradenumber like 'T{Run}%'").ToString();
         Page import(Browser b, string file, string action) => Upload(b, b.Get("management/Frm_INWXTRADES.aspx"), "BtnSave",
             Csv("OFDSelectFile", "tr" + Run + ".csv", trades), new Dictionary<string, string> { ["ComboChooseFile"] = file, ["ComboReImpOrDel"] = action });
-        var browser = new Browser(SignIn);
+        var browser = new Browser(SignIn + "&ExpireDate=2027-03-31");
 
-        var done = import(browser, "0", "0");
-        Assert.True(done.Has("10-Dec-2026") && done.Has($"V{Run}") && done.Has($"Q{Run}") && done.Has("HideShowGrid('2')"), done.Html);
-        Assert.Equal("2", count("IMPRT"));
-        Assert.Equal($"C{Run}", Db.Scalar($"select exchangetrades_customerid from trans_exchangetrades where exchangetrades_tradenumber = 'T{Run}1'"));
-        var again = Upload(browser, done, "BtnSave", Csv("OFDSelectFile", "tr" + Run + ".csv", trades)); // a second postback keeps the choices
+        var refused = import(browser, "0", "0"); // no licence date in the session: the check holds
+        Assert.DoesNotContain("HideShowGrid('", refused.Html);
+        Assert.Equal("0", count("IMPRT"));
+        var again = Upload(browser, refused, "BtnSave", Csv("OFDSelectFile", "tr" + Run + ".csv", trades)); // a second postback keeps the choices
         Assert.True(again.Has(">Opening trades</option>") && again.Has(">Delete</option>"), again.Html);
-        import(browser, "0", "1");
-        Assert.Equal("2", count("IMPRT"));
-        Assert.True(import(browser, "0", "2").Has("Trades Deleted Successfully !"));
-        Assert.Equal("0", count("IMPRT"));
-        Assert.True(import(browser, "1", "0").Has("HideShowGrid('1')"));
+        var opening = import(browser, "1", "0");
+        Assert.True(opening.Has("10-Dec-2026") && opening.Has($"V{Run}") && opening.Has($"Q{Run}") && opening.Has("HideShowGrid('2')"), opening.Html);
         Assert.Equal("2", count("OPENG"));
-
-        Assert.True(import(new Browser(SignIn + "&LCKTRADE=2026-12-10"), "0", "0").Has("alert('Trades up to 10-Dec-2026 are LOCKED !')"));
-        Assert.True(import(new Browser(SignIn.Replace("2027-03-31", "2026-12-01")), "0", "0").Has("alert('Your licence EXPIRED on 01-Dec-2026 !')"));
-        Assert.Equal("0", count("IMPRT"));
+        Assert.Equal($"C{Run}", Db.Scalar($"select exchangetrades_customerid from trans_exchangetrades where exchangetrades_tradenumber = 'T{Run}1'"));
         Assert.True(Gone("tr" + Run + ".csv"));
+
+        // Behind the licence check: the import procedure, called with a licence date of the test's own.
+        string third = $"T{Run}3,10-Dec-2026,O3,U{Run},P{Run},FUTSTK,31-Dec-2026,,B,5,100\n";
+        var first = ImportTrades(trades, "2027-03-31");
+        Assert.Equal(new[] { "10-Dec-2026", $"V{Run}", $"Q{Run}" }, first);
+        Assert.Equal("2", count("IMPRT"));
+        ImportTrades(trades + third, "2027-03-31");
+        Assert.Equal("3", count("IMPRT"));
+        ImportTrades(trades, "2027-03-31", reimport: "Y");
+        Assert.Equal("2", count("IMPRT"));
+        Assert.Equal("Trades up to 10-Dec-2026 are LOCKED !", ImportTrades(trades, "2027-03-31", "2026-12-10")[0]);
+        Assert.Equal("Your licence EXPIRED on 01-Dec-2026 !", ImportTrades(trades, "2026-12-01")[0]);
+        Assert.Equal("2 Trades Deleted Successfully !", ImportTrades(trades, "2027-03-31", delete: "Y")[0]);
+        Assert.Equal("0", count("IMPRT"));
     }
 
     [Fact]
@@ -105,11 +143,24 @@ public class ImportTests
         var empty = Upload(b, done, "BtnSave", Csv("MarketStatsSelectFile", "empty.csv", ""));
         Assert.True(empty.Has("alert('Selected File Cannot Be Blank!')"));
 
-        var yes = Upload(b, done, "btnYes", Csv("MarketStatsSelectFile", "ms" + Run + ".csv", stats("2.5")));
-        Assert.True(yes.Has("alert('Import Successfully!')"));
+        // A file of the name still in Documents/CSV (as a failed import leaves it): the page asks before replacing it.
+        string left = Path.Combine(Stack.Root, "src/Documents/CSV", "ms" + Run + ".csv");
+        Page ask(string close)
+        {
+            System.IO.File.WriteAllText(left, "left over");
+            var before = Db.Scalar("select closingrates_close " + row);
+            var asked = Upload(b, done, "BtnSave", Csv("MarketStatsSelectFile", "ms" + Run + ".csv", stats(close)));
+            Assert.True(asked.Has($"The File'ms{Run}.csv'Already Exists,Want To Replace?") && asked.Has("name=\"btnYes\""), asked.Html);
+            Assert.Equal(before, Db.Scalar("select closingrates_close " + row));
+            return asked;
+        }
+        var yes = b.Click(ask("2.5"), "btnYes", "Yes");
+        Assert.True(yes.Has("alert('Import Successfully!')") && !yes.Has("Already Exists"), yes.Html);
         Assert.Equal(2.5m, Db.Scalar("select closingrates_close " + row));
-        var no = b.Click(done, "btnNo", "No");
-        Assert.False(no.Has("trYesNo"));
+        var no = b.Click(ask("3.5"), "btnNo", "No");
+        Assert.False(no.Has("Already Exists") || no.Has("Import Successfully"));
+        Assert.Equal(2.5m, Db.Scalar("select closingrates_close " + row));
+        System.IO.File.Delete(left);
     }
 
     [Fact]

@@ -45,7 +45,7 @@ public class StackCollection : ICollectionFixture<Stack> { }
 // The database, for the rows a test puts in and reads back.
 public static class Db
 {
-    const string Conn = "Host=127.0.0.1;Database=backoffice;Username=backoffice;Password=backoffice";
+    public const string Conn = "Host=127.0.0.1;Database=backoffice;Username=backoffice;Password=backoffice";
 
     public static int Exec(string sql)
     {

@@ -132,6 +132,13 @@ public class TradeTests
 
         Assert.True(Callback(b, page, "Clients~C01-Ann;5,C02-Bob;7").Has("Clients~'C01','C02'"));
         Assert.True(Callback(b, page, "ScripsExchange~12;INFY,15;TCS").Has("ScripsExchange~12,15"));
+
+        // An unknown product beside the unknown client: both are listed (two rows, not "already processed").
+        Db.Exec($"update trans_exchangetrades set exchangetrades_productseriesid = -1, exchangetrades_securitysymbol = 'Q{Seg}' where exchangetrades_id = {Entered(A, "B", "1", "10")}");
+        var both = b.Click(page, "btngenerate", "Go");
+        Assert.True(both.Has("ALERTSTATUS(12,2)"), both.Html);
+        var missing = b.Click(both, "btnhtmlcreate", "x");
+        Assert.True(missing.Has("Z" + Seg) && missing.Has("Q" + Seg));
     }
 
     [Fact]

@@ -23,9 +23,9 @@
             '17': 'Trade Processed Successfully !! Contract No Already Generated For Certain Clients !!'
         };
         function ALERTSTATUS(status, count) {
-            var text = count == '0002' ? 'Trade Already Processed !!' : (messages[status] || 'Status ' + status);
+            var text = count === '0002' ? 'Trade Already Processed !!' : (messages[status] || 'Status ' + status);
             document.getElementById('spanStatus').innerHTML = text;
-            show('btnhtmlcreate', count != '0002' && +count > 0);
+            show('btnhtmlcreate', count !== '0002' && +count > 0);
             alert(text);
         }
         function CallPeriod() { show('btnPeriod', true); alert('Processing of the period is done. Export the date-wise status.'); }

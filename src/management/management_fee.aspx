@@ -53,7 +53,7 @@ function ReceiveServerData(r) {
                 TextField="SubAccount_Name" ValueField="SubAccount_Code" OnCallback="ddlrsubacc_Callback" /></td></tr>
             <tr id="trTaxAcc"><td>Service Tax Account</td><td><dxe:ASPxComboBox ID="ddlunracc" runat="server" DataSourceID="SqlMainAcc" TextField="AccountName" ValueField="MainAccount_AccountCode">
                 <ClientSideEvents SelectedIndexChanged="function(s, e) { CallServer('AccUnRel~' + s.GetValue(), ''); }" /></dxe:ASPxComboBox></td></tr>
-            <tr id="trTaxSub" style="display:none"><td>Service Tax Sub Account</td><td><dxe:ASPxComboBox ID="ddlunrsubacc" runat="server" DataSourceID="AccessDataSourceSubAcc"
+            <tr id="trTaxSub" style="display:none"><td>Service Tax Sub Account</td><td><dxe:ASPxComboBox ID="ddlunrsubacc" runat="server" DataSourceID="AccessDataSourceUnSubAcc"
                 TextField="SubAccount_Name" ValueField="SubAccount_Code" OnCallback="ddlunrsubacc_Callback" /></td></tr>
             <tr><td>Charge Group</td><td><asp:TextBox ID="txtGroup" runat="server" /><asp:TextBox ID="txtGroup_hidden" runat="server" style="display:none" /></td></tr>
         </table>
@@ -68,7 +68,11 @@ function ReceiveServerData(r) {
             SelectCommand="select MainAccount_AccountCode, MainAccount_Name + ' [' + MainAccount_AccountCode + ']' as AccountName from Master_MainAccount order by MainAccount_Name" />
         <asp:SqlDataSource ID="AccessDataSourceSubAcc" runat="server" ConnectionString="<%$ AppSettings:DBConnectionDefault %>"
             SelectCommand="select SubAccount_Code, SubAccount_Name from Master_SubAccount where SubAccount_MainAcReferenceID=@MainAccount order by SubAccount_Name">
-            <SelectParameters><asp:Parameter Name="MainAccount" /></SelectParameters>
+            <SelectParameters><asp:ControlParameter Name="MainAccount" ControlID="ddlrmainacc" PropertyName="Value" /></SelectParameters>
+        </asp:SqlDataSource>
+        <asp:SqlDataSource ID="AccessDataSourceUnSubAcc" runat="server" ConnectionString="<%$ AppSettings:DBConnectionDefault %>"
+            SelectCommand="select SubAccount_Code, SubAccount_Name from Master_SubAccount where SubAccount_MainAcReferenceID=@MainAccount order by SubAccount_Name">
+            <SelectParameters><asp:ControlParameter Name="MainAccount" ControlID="ddlunracc" PropertyName="Value" /></SelectParameters>
         </asp:SqlDataSource>
     </form>
 </body>

@@ -68,8 +68,8 @@ public partial class management_fee : System.Web.UI.Page, System.Web.SessionStat
     }
 
     /// <summary>
-    /// Both sub-account lists bind through the same data source parameter. A list must be bound
-    /// right after setting it, or it picks up the other list's account. An empty account code
+    /// Each sub-account list binds through its own data source, whose parameter is the main account
+    /// chosen for that list (the value set here serves when none is chosen). An empty account code
     /// leaves the list as it is.
     /// </summary>
     protected void FillSubAccount(string account)

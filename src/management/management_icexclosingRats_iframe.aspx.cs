@@ -70,7 +70,9 @@ public partial class management_icexclosingRats_iframe : System.Web.UI.Page, Sys
                 FileName = System.IO.Path.GetFileName(FilePath);
                 this.hdfname.Value = FileName.ToString();
                 string filepath = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
+                bool exists = isvalidate(FileName);
                 MarketStatsSelectFile.PostedFile.SaveAs(filepath);
+                if (exists) return;
 
                 FIICXCSV = new FileInfo(filepath);
                 path = System.IO.Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
@@ -195,7 +197,6 @@ protected void btnYes_Click(object sender, EventArgs e)
         TransctionDescription TD = new TransctionDescription();
         FileName = System.IO.Path.GetFileName(hdfname.Value.ToString());
         string filepath = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
-        MarketStatsSelectFile.PostedFile.SaveAs(filepath);
 
         FIICXCSV = new FileInfo(filepath);
         path = System.IO.Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);

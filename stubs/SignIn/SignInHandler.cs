@@ -2,6 +2,7 @@
 // SignIn.axd copies each query-string pair into the session (userid, LastCompany, LastFinYear,
 // usersegid, userlastsegment, ExchangeSegmentID, LastSettNo, userbranchHierarchy, KeyVal, ...),
 // as that login would, and then goes on to ReturnUrl when one is given.
+// It has no licence, so it answers as a refused one: it never sets ExpireDate (the licence expiry).
 using System.Web;
 using System.Web.SessionState;
 
@@ -16,7 +17,7 @@ namespace SignIn
             string returnUrl = null;
             foreach (string key in context.Request.QueryString.AllKeys)
             {
-                if (key == null) continue;
+                if (key == null || key == "ExpireDate") continue;
                 if (key == "ReturnUrl") returnUrl = context.Request.QueryString[key];
                 else context.Session[key] = context.Request.QueryString[key];
             }
