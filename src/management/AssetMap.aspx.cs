@@ -57,6 +57,8 @@ public partial class management_AssetMap : System.Web.UI.Page
             gridasset.Columns[16].Visible = true;
             gridasset.Columns[17].Visible = true;
             gridasset.Columns[18].Visible = true;
+            gridasset.Columns[19].Visible = true;
+            gridasset.Columns[20].Visible = true;
             gridasset.Width = System.Web.UI.WebControls.Unit.Percentage(100);
         }
         // The grid is rebound on every request, including postbacks and callbacks, so it always

@@ -32,6 +32,7 @@ public partial class Management_DutyRates_Int : System.Web.UI.Page
         IntDutyRates_Rate
         from Trans_IntDutyRates
         Where IntDutyRates_id='" + SqlText(id) + "'");
+        if (dt.Rows.Count == 0) return;
 
         string[,] obj = oDBEngine.GetFieldValue("Master_Exchange", "isnull(rtrim(Exchange_shortname),'')," +
             "Exchange_id", "Exchange_id='" + dt.Rows[0]["IntDutyRates_ExchangeFrom"].ToString() + "'", 2);
@@ -279,7 +280,7 @@ public partial class Management_DutyRates_Int : System.Web.UI.Page
 
                 if (exists == 1)
                 {
-                    success = oDBEngine.SetFieldValue("Trans_IntDutyRates", @"IntDutyRates_Date='" + dtDate.Value + @"'
+                    success = oDBEngine.SetFieldValue("Trans_IntDutyRates", @"IntDutyRates_Date='" + dtDate.Date.ToString("yyyy-MM-dd") + @"'
                         ,IntDutyRates_AssetID='" + SqlText(txtasset_hidden.Text.Split('~')[0]) + @"'
                         ,IntDutyRates_ExchangeFrom='" + SqlText(exchangeFrom) + @"'
                         ,IntDutyRates_ExchangeTo='" + SqlText(exchangeTo) + @"'

@@ -229,7 +229,7 @@ public partial class management_FXCoversionPremiumRateEntry : System.Web.UI.Page
         }
         FxPremium_ID = premiumId.ToString();
         DataTable dlt = objEngine.GetDataTable("select FxPremium_DateTo from Trans_FxPremium where FxPremium_ID='" + FxPremium_ID + "'");
-        if (dlt.Rows[0]["FxPremium_DateTo"].ToString().Trim() != "")
+        if (dlt.Rows.Count > 0 && dlt.Rows[0]["FxPremium_DateTo"].ToString().Trim() != "")
         {
             GridFXPR.JSProperties["cpMessage"] = "Record is not allow to Delete as there is Rate Till Date exists.";
         }

@@ -141,7 +141,7 @@ public partial class management_LiborRateEntry : System.Web.UI.Page, System.Web.
         LiborId = liborIdNumber.ToString();
 
         DataTable ChkDT = objDbEngine.GetDataTable("select Libor_DateTo from Trans_Libor where Libor_ID='" + LiborId + "'");
-        if (ChkDT.Rows[0]["Libor_DateTo"].ToString().Trim() != "")
+        if (ChkDT.Rows.Count > 0 && ChkDT.Rows[0]["Libor_DateTo"].ToString().Trim() != "")
         {
             ((Dictionary<string, object>)GridFXMR.JSProperties)["cpMessage"] = "Record is not allow to Delete as there is Rate Till Date exists.";
         }
