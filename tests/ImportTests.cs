@@ -69,6 +69,22 @@ public class ImportTests
 
         var empty = Upload(b, page, "BtnSave", Csv("ICXSelectFile", "empty.csv", ""));
         Assert.True(empty.Has("alert('Selected File Cannot Be Blank!')"));
+
+        // A file of another type is refused before it is saved; a file the import cannot read is reported and not kept.
+        var xls = Upload(b, page, "BtnSave", Csv("ICXSelectFile", "icx" + Run + ".xls", "ContractCode\n"));
+        Assert.True(xls.Has("alert('Only .csv or .txt files can be imported!')") && Gone("icx" + Run + ".xls"), xls.Html);
+        var bad = Upload(b, page, "BtnSave", Csv("ICXSelectFile", name, $"ContractCode\nI{Run}C,GOLD,FUTCOM,31-Foo-2026,1,1,Gold\n"));
+        Assert.True(bad.Has("alert('Error importing. Please try again')") && Gone(name), bad.Html);
+
+        // Users importing at the same time: each import reads its own file.
+        var all = Enumerable.Range(0, 6).AsParallel().WithDegreeOfParallelism(6).Select(i =>
+        {
+            var u = new Browser(SignIn);
+            return Upload(u, u.Get("management/proicecontracts.aspx"), "BtnSave", Csv("ICXSelectFile", $"icx{i}{Run}.csv",
+                $"ContractCode\nJ{Run}{i},GOLD,FUTCOM,31-Dec-2026,1,1,Gold\n")).Has("alert('Import Successfully!')");
+        }).ToArray();
+        Assert.All(all, Assert.True);
+        Assert.Equal(6L, Db.Scalar($"select count(*) from master_icxcontracts where icxcontracts_code like 'J{Run}%'"));
     }
 
     [Fact]
@@ -87,6 +103,11 @@ public class ImportTests
         Assert.True(done.Has($"Y{Run}") && done.Has("HideShowGrid('1')"));
         Assert.Equal(101.5m, Db.Scalar($"select closingrates_close from trans_closingrates where closingrates_symbol = 'X{Run}'"));
         Assert.Contains(Directory.GetFiles(debug), f => System.IO.File.ReadAllText(f).Contains($"exec Import_INAXClosingRates @Module='INAXClosingRates',@FilePath='/tmp/backoffice-csv/inax{Run}.csv'"));
+
+        var xls = Upload(b, page, "BtnSave", Csv("OFDSelectFile", "inax" + Run + ".xls", "TradeDate\n"));
+        Assert.True(xls.Has("alert('Only .csv or .txt files can be imported!')") && Gone("inax" + Run + ".xls"), xls.Html);
+        var bad = Upload(b, page, "BtnSave", Csv("OFDSelectFile", "inax" + Run + ".csv", $"TradeDate\n15-Foo-2026,X{Run},FUTCOM,31-Dec-2026,,,1\n"));
+        Assert.True(bad.Has("alert('Error importing. Please try again')") && Gone("inax" + Run + ".csv"), bad.Html);
     }
 
     [Fact]
@@ -111,6 +132,11 @@ public class ImportTests
         Assert.Equal("2", count("OPENG"));
         Assert.Equal($"C{Run}", Db.Scalar($"select exchangetrades_customerid from trans_exchangetrades where exchangetrades_tradenumber = 'T{Run}1'"));
         Assert.True(Gone("tr" + Run + ".csv"));
+        var openingMode = new Dictionary<string, string> { ["ComboChooseFile"] = "1", ["ComboReImpOrDel"] = "0" };
+        var xls = Upload(browser, opening, "BtnSave", Csv("OFDSelectFile", "tr" + Run + ".xls", trades), openingMode);
+        Assert.True(xls.Has("alert('Only .csv or .txt files can be imported!')") && Gone("tr" + Run + ".xls"), xls.Html);
+        var bad = Upload(browser, opening, "BtnSave", Csv("OFDSelectFile", "tr" + Run + ".csv", trades.Replace("10-Dec-2026", "10-Foo-2026")), openingMode);
+        Assert.True(bad.Has("alert('Error importing. Please try again')") && Gone("tr" + Run + ".csv"), bad.Html);
 
         // Behind the licence check: the import procedure, called with a licence date of the test's own.
         string third = $"T{Run}3,10-Dec-2026,O3,U{Run},P{Run},FUTSTK,31-Dec-2026,,B,5,100\n";
@@ -142,8 +168,20 @@ public class ImportTests
 
         var empty = Upload(b, done, "BtnSave", Csv("MarketStatsSelectFile", "empty.csv", ""));
         Assert.True(empty.Has("alert('Selected File Cannot Be Blank!')"));
+        var xls = Upload(b, done, "BtnSave", Csv("MarketStatsSelectFile", "ms" + Run + ".xls", stats("1.5")));
+        Assert.True(xls.Has("alert('Only .csv or .txt files can be imported!')") && Gone("ms" + Run + ".xls"), xls.Html);
+        var bad = Upload(b, done, "BtnSave", Csv("MarketStatsSelectFile", "ms" + Run + ".csv", stats("1.5").Replace("16-Dec", "16-Foo")));
+        Assert.True(bad.Has("alert('Error importing. Please try again')") && Gone("ms" + Run + ".csv"), bad.Html);
+        var all = Enumerable.Range(0, 6).AsParallel().WithDegreeOfParallelism(6).Select(i => // users importing at the same time
+        {
+            var u = new Browser(SignIn);
+            return Upload(u, u.Get("management/management_icexclosingRats_iframe.aspx"), "BtnSave", Csv("MarketStatsSelectFile", $"ms{i}{Run}.csv",
+                stats("1.5").Replace($"M{Run}", $"N{Run}{i}"))).Has("alert('Import Successfully!')");
+        }).ToArray();
+        Assert.All(all, Assert.True);
+        Assert.Equal(6L, Db.Scalar($"select count(*) from trans_closingrates where closingrates_symbol like 'N{Run}%'"));
 
-        // A file of the name still in Documents/CSV (as a failed import leaves it): the page asks before replacing it.
+        // A file of the name still in Documents/CSV (as an earlier upload left waiting for its Yes or No): the page asks before replacing it.
         string left = Path.Combine(Stack.Root, "src/Documents/CSV", "ms" + Run + ".csv");
         Page ask(string close)
         {
@@ -186,6 +224,10 @@ public class ImportTests
         var no = b.Click(asked, "btnNo", "No");
         Assert.DoesNotContain("Already Exists", no.Html);
         Assert.True(Gone("stt" + Run + ".csv"));
+        var xls = Upload(b, no, "BtnSave", Csv("OFDSelectFile", "stt" + Run + ".xls", stt1));
+        Assert.True(xls.Has("Only .csv or .txt files can be imported") && Gone("stt" + Run + ".xls"), xls.Html);
+        var bad = Upload(b, no, "BtnSave", Csv("OFDSelectFile", "stt" + Run + ".csv", stt1.Replace("20/11/2026", "32/11/2026")));
+        Assert.True(bad.Has("Error importing. Please try again") && Gone("stt" + Run + ".csv"), bad.Html);
 
         string stt2 = "10,21/11/2026,M1\n30,21/11/2026,M1,0.64\n40,21/11/2026,M1,C1,OPTIDX,NIFTY,26-Nov-2026,24000,CE,50,5000,50,5100,5100,0.0625,3.19\n50,21/11/2026,M1,C1,5100,3.19,0,0,0,0,5100,3.19,0,3.19\n";
         var second = Upload(b, no, "BtnSave", Csv("OFDSelectFile", "stt2" + Run + ".csv", stt2), new Dictionary<string, string> { ["SttFormat"] = "rdBtnmencodestt2" });

@@ -54,17 +54,23 @@ public partial class management_Frm_INWXTRADES : System.Web.UI.Page, System.Web.
     #region Button save
     protected void BtnSave_Click(object sender, EventArgs e)
     {
+        string Pathwithname = string.Empty;
         try
         {
          
             string Extn = Path.GetExtension(OFDSelectFile.FileName);
             string FileName = Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string FileNamesql = Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+            if (Extn.ToLower() != ".csv" && Extn.ToLower() != ".txt")
+            {
+                this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript14", "<script language='javascript'>alert('Only .csv or .txt files can be imported!');</script>");
+                return;
+            }
             UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileNamesql);
             
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
             FileInfo myFile = new FileInfo(@UploadPath);
-            string Pathwithname = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileNamesql);
+            Pathwithname = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileNamesql);
             FFIXCSV = new FileInfo(UploadPath);
             string[] procedureControlValue = new string[8];
             string procedureName = string.Empty;
@@ -154,7 +160,7 @@ public partial class management_Frm_INWXTRADES : System.Web.UI.Page, System.Web.
                     {
                         string dateTime = oDBEngine.GetDate().ToString("yyyyMMddHHmmss");
 
-                        filename = "../ExportFiles/ServerDebugging/" + "Import_Pelnelor_Trades" + dateTime + ".txt";
+                        filename = "../ExportFiles/ServerDebugging/" + procedureName + dateTime + ".txt";
                         content = oGenericStoreProcedure.PrepareExecuteSpContent(procedureControlValue, procedureName);
                         oGenericMethod.WriteFile(content, filename, false);
                     }
@@ -225,8 +231,9 @@ public partial class management_Frm_INWXTRADES : System.Web.UI.Page, System.Web.
         }
         catch (Exception ex)
         {
-
-
+            if (File.Exists(UploadPath)) File.Delete(UploadPath);
+            if (File.Exists(Pathwithname)) File.Delete(Pathwithname);
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript19", "<script language='javascript'>alert('Error importing. Please try again');</script>");
         }
     }
     #endregion

@@ -43,7 +43,7 @@ DBEngine oDBEngine = new DBEngine(string.Empty);
 
     protected void BtnSave_Click(object sender, EventArgs e)
     {
-        string filePath = string.Empty;
+        string filePath = string.Empty, sqlCsvPath = string.Empty;
         oGenericMethod = new GenericMethod();
         oGenericStoreProcedure = new GenericStoreProcedure();
         try
@@ -51,12 +51,17 @@ DBEngine oDBEngine = new DBEngine(string.Empty);
             string extension = System.IO.Path.GetExtension(OFDSelectFile.FileName);
             string FullFileName = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string name = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-            
+            if (extension.ToLower() != ".csv" && extension.ToLower() != ".txt")
+            {
+                this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript14", "<script language='javascript'>alert('Only .csv or .txt files can be imported!');</script>");
+                return;
+            }
+
             filePath = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + name);
             OFDSelectFile.PostedFile.SaveAs(filePath);
             FileInfo fi = new FileInfo(filePath);
 
-            string sqlCsvPath = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], name);
+            sqlCsvPath = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], name);
             FileInfo fi2 = new FileInfo(filePath);
             string[] procParam = new string[3];
             File.Copy(filePath, sqlCsvPath, true);
@@ -80,7 +85,7 @@ DBEngine oDBEngine = new DBEngine(string.Empty);
                     if (oGenericMethod.CallGeneric_ScalerFunction_Int("GetGlobalSettingsValue", Session["UserSegID"].ToString() + "~" + "GS_DEBUGSTATE") == 1)
                     {
                         string cDateTime = oDBEngine.GetDate().ToString("yyyyMMddHHmmss");
-                        string sPath = "../ExportFiles/ServerDebugging/" + "Import_EDF_Trades" + cDateTime + ".txt";
+                        string sPath = "../ExportFiles/ServerDebugging/" + "Import_INAXClosingRates" + cDateTime + ".txt";
                         oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(procParam, "Import_INAXClosingRates"), sPath, false);
                     }
 
@@ -121,6 +126,9 @@ DBEngine oDBEngine = new DBEngine(string.Empty);
         }
         catch (Exception)
         {
+            if (File.Exists(filePath)) File.Delete(filePath);
+            if (File.Exists(sqlCsvPath)) File.Delete(sqlCsvPath);
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript18", "<script language='javascript'>alert('Error importing. Please try again');</script>");
         }
     }
 }

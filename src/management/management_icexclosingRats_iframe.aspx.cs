@@ -30,14 +30,14 @@ public partial class management_icexclosingRats_iframe : System.Web.UI.Page, Sys
     public string[] InputValue1 = new string[20];
     private DataTable dt1 = new DataTable();
     private string FilePath = "";
-    static string path = "";
-    static string path1 = "";
-    static string FileName = "";
-    static string s = "";
-    static string pathHolding = "";
-    static string pathRemat = "";
-    static string time = "";
-    static string cannotParse = "";
+    string path = "";
+    string path1 = "";
+    string FileName = "";
+    string s = "";
+    string pathHolding = "";
+    string pathRemat = "";
+    string time = "";
+    string cannotParse = "";
     protected void Page_Load(object sender, EventArgs e)
     {
         ScriptManager.RegisterStartupScript(this, this.GetType(), "JSct", "height();", true);
@@ -56,6 +56,12 @@ public partial class management_icexclosingRats_iframe : System.Web.UI.Page, Sys
     {
         try
         {
+            foreach (FileUpload upload in new FileUpload[] { MarketStatsSelectFile, OpenInterestSelectFile })
+                if (upload.FileContent.Length != 0 && System.IO.Path.GetExtension(upload.FileName).ToLower() != ".csv" && System.IO.Path.GetExtension(upload.FileName).ToLower() != ".txt")
+                {
+                    this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Only .csv or .txt files can be imported!');</script>");
+                    return;
+                }
             if ((MarketStatsSelectFile.FileContent.Length) != 0)
             {
                 path = string.Empty;
@@ -102,7 +108,7 @@ public partial class management_icexclosingRats_iframe : System.Web.UI.Page, Sys
                     File.Delete(path);
                 }
             }
-            else
+            else if ((OpenInterestSelectFile.FileContent.Length) == 0)
             {
                 this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Selected File Cannot Be Blank!');</script>");
             }
@@ -155,7 +161,10 @@ public partial class management_icexclosingRats_iframe : System.Web.UI.Page, Sys
         }
         catch (System.Exception ex)
         {
-            
+            string filepath = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
+            if (File.Exists(filepath)) File.Delete(filepath);
+            if (File.Exists(path)) File.Delete(path);
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageError", "<script language='javascript'>alert('Error importing. Please try again');</script>");
         }
      }
 

@@ -26,8 +26,8 @@ public partial class management_ICEXContracts_iframe : System.Web.UI.Page
     String[] lineSplit;
     String BenAccountNumber, dpId, date, isin, settlementId;
 
-    static string path, path1, FileName, s, pathHolding, pathRemat, time;
-    static string cannotParse;
+    string path, path1, FileName, s, pathHolding, pathRemat, time, UploadPath;
+    string cannotParse;
 
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -51,7 +51,12 @@ public partial class management_ICEXContracts_iframe : System.Web.UI.Page
                 TransctionDescription TransctionDescriptionobj = new TransctionDescription();
                 string FilePath = Path.GetFullPath(ICXSelectFile.PostedFile.FileName);
                 FileName = Path.GetFileName(ICXSelectFile.PostedFile.FileName);
-                string UploadPath = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
+                if (Path.GetExtension(FileName).ToLower() != ".csv" && Path.GetExtension(FileName).ToLower() != ".txt")
+                {
+                    Page.ClientScript.RegisterStartupScript(GetType(), "PageScript", "<script language='javascript'>alert('Only .csv or .txt files can be imported!');</script>");
+                    return;
+                }
+                UploadPath = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
                 ICXSelectFile.PostedFile.SaveAs(UploadPath);
                 FIICXCSV = new FileInfo(UploadPath);
                 path = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
@@ -92,7 +97,9 @@ public partial class management_ICEXContracts_iframe : System.Web.UI.Page
         }
         catch (Exception)
         {
-
+            if (File.Exists(UploadPath)) File.Delete(UploadPath);
+            if (File.Exists(path)) File.Delete(path);
+            Page.ClientScript.RegisterStartupScript(GetType(), "PageError", "<script language='javascript'>alert('Error importing. Please try again');</script>");
         }
     }
     public void ClearArray()

@@ -69,6 +69,11 @@ public partial class management_sttfoiframe : System.Web.UI.Page
 
             string FilePath = Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string FileName = Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+            if (Path.GetExtension(FileName).ToLower() != ".csv" && Path.GetExtension(FileName).ToLower() != ".txt")
+            {
+                importstatus.Text = "Only .csv or .txt files can be imported<br>";
+                return;
+            }
             ViewState["UploadPath"] = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
             OFDSelectFile.PostedFile.SaveAs((string)ViewState["UploadPath"]);
             FileInfo FIICXCSV = new FileInfo((string)ViewState["UploadPath"]);
@@ -267,6 +272,7 @@ public partial class management_sttfoiframe : System.Web.UI.Page
         {
             importstatus.Text = HttpUtility.HtmlEncode(ex.Message.ToString()) + "<br>";
             importstatus.Text = importstatus.Text + "Error importing. Please try again";
+            filedel();
 
         }
 
