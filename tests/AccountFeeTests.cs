@@ -45,6 +45,12 @@ public class AccountFeeTests
         Assert.Contains("ALERT('')", again.Html);
         Assert.Equal(1L, Db.Scalar("select count(*) " + where));
 
+        // a rate that is not a number is not saved, and the user is told so
+        var bad = b.Click(b.Get("management/management_fee.aspx?id=ADD"), "btnSave", "Save", new Dictionary<string, string>(form) { ["Dateedit"] = "02-04-2026", ["txtrate"] = "x" });
+        Assert.Contains("could not be saved", bad.Html);
+        Assert.DoesNotContain("parent.editwin.close();", bad.Html);
+        Assert.Equal(1L, Db.Scalar("select count(*) " + where));
+
         var id = Db.Scalar("select sebifee_id " + where).ToString();
         var edit = b.Get("management/management_fee.aspx?id=" + id);
         Assert.Equal($"Group {Key}[{Key}]", edit.Fields["txtGroup"]);
@@ -95,8 +101,13 @@ public class AccountFeeTests
         var id = Db.Scalar($"select min(inscommissionslab_id) from master_inscommissionslab where inscommissionslab_code = '{letters}001'").ToString();
         var edit = b.Get("management/frm_insurancecommissionslab_Add.aspx?id=" + id);
         Assert.Equal("1000.00", edit.Fields["txtmax"]);
+        // no slab is deleted: the next one starts after the new maximum; empty dates are saved as none
+        b.Click(edit, "btnSave", "Save", F("txtmax", "2000", "txtFromDate", "", "txtToDate", ""));
+        Assert.Equal($"{letters}001:0.01-2000.00 {letters}001:2000.01-5000.00 {letters}001:5000.01-999999999999.00 {letters}002:0.01-999999999999.00", Db.Scalar(slabs));
+        Assert.Equal(DBNull.Value, Db.Scalar($"select coalesce(inscommissionslab_effctivefrom, inscommissionslab_effectiveto) from master_inscommissionslab where inscommissionslab_id = {id}"));
         b.Click(edit, "btnSave", "Save", F("txtmax", "6000"));
         Assert.Equal($"{letters}001:0.01-6000.00 {letters}001:6000.01-999999999999.00 {letters}002:0.01-999999999999.00", Db.Scalar(slabs));
+        Assert.Equal("2026-04-01|2027-03-31", Db.Scalar($"select inscommissionslab_effctivefrom::date || '|' || inscommissionslab_effectiveto::date from master_inscommissionslab where inscommissionslab_id = {id}"));
     }
 
     [Fact]

@@ -105,6 +105,10 @@ public class GridPageTests
             // the export list has no choice yet (as in a browser), then the grid's callback shows a new row
             Db.Exec(Fee + "('COR0000001', 1, 0.0333, '2026-04-01', null)");
             Assert.NotNull(Row(browser.PostBack(page, "ServiceTaxGrid", "CB:", new Dictionary<string, string> { ["cmbExport"] = null }), "0.0333"));
+
+            // an expired session gets the sign-off script, not an error
+            var expired = new Browser("").Get("management/SettlementFee.aspx");
+            Assert.True(expired.Status == HttpStatusCode.OK && expired.Has("SignOff();"), expired.Html);
         }
         finally { Db.Exec("delete from config_settlementfee where settlementfee_rate in (0.0555, 0.0444, 0.0333)"); }
     }

@@ -26,7 +26,7 @@
             </Columns>
         </dxwgv:ASPxGridView>
         <asp:SqlDataSource ID="SqlDsAccountGroup" runat="server" ConnectionString="<%$ AppSettings:DBConnectionDefault %>"
-            SelectCommand="select a.mainAccount_Name as AccountName,a.MainAccount_ReferenceID,a.MainAccount_accountCode as AccountCode,b.MainAccountSummary_OpeningDr as openingCR,b.MainAccountSummary_OpeningCr as openingDR from Master_MainAccount as a, Trans_MainAccountSummary as b where b.MainAccountSummary_MainAccountID=a.MainAccount_ReferenceID and a.MainAccount_ReferenceID=@ReferenceID">
+            SelectCommand="select a.mainAccount_Name as AccountName,a.MainAccount_ReferenceID,a.MainAccount_accountCode as AccountCode,b.MainAccountSummary_OpeningDr as openingDR,b.MainAccountSummary_OpeningCr as openingCR from Master_MainAccount as a, Trans_MainAccountSummary as b where b.MainAccountSummary_MainAccountID=a.MainAccount_ReferenceID and a.MainAccount_ReferenceID=@ReferenceID">
             <SelectParameters>
                 <asp:ControlParameter Name="ReferenceID" ControlID="txtAccountName_hidden" PropertyName="Value" />
             </SelectParameters>

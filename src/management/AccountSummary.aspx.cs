@@ -15,12 +15,9 @@ public partial class management_AccountSummary : System.Web.UI.Page
     DBEngine aDBEngine = new DBEngine(string.Empty);
     protected void Page_PreInit(object sender, EventArgs e)
     {
-        // The page access check runs on the first request only, not on postbacks.
-        if (!IsPostBack)
-        {
-            string path = HttpContext.Current.Request.Url.ToString();
-            aDBEngine.Call_CheckPageaccessebility(path);
-        }
+        // The page access check runs on every request, postbacks included.
+        string path = HttpContext.Current.Request.Url.ToString();
+        aDBEngine.Call_CheckPageaccessebility(path);
     }
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -130,23 +127,29 @@ public partial class management_AccountSummary : System.Web.UI.Page
         SqlConnection con = new SqlConnection(ConfigurationSettings.AppSettings["DBConnectionDefault"]);
         con.Open();
         SqlCommand command = new SqlCommand("UpdateTransMainAccountSummary", con);
-        command.CommandType = CommandType.StoredProcedure;
-        command.Parameters.Add("@MainAccount_ReferenceID", SqlDbType.BigInt).Value = Convert.ToInt64(e.Keys[0].ToString());
-        
-        // Both values are sent as decimals. A blank entry arrives as 0 from ParseValue.
-        command.Parameters.Add("@openingDR", SqlDbType.Decimal).Value = Convert.ToDecimal(e.NewValues["openingDR"].ToString());
-        
-        command.Parameters.Add("@openingCR", SqlDbType.Decimal).Value = Convert.ToDecimal(e.NewValues["openingCR"].ToString());
+        try
+        {
+            command.CommandType = CommandType.StoredProcedure;
+            command.Parameters.Add("@MainAccount_ReferenceID", SqlDbType.BigInt).Value = Convert.ToInt64(e.Keys[0].ToString());
 
-        command.ExecuteNonQuery();
-        command.Dispose();
-        con.Close();
-        con.Dispose();
+            // Both values are sent as decimals. A blank entry arrives as 0 from ParseValue.
+            command.Parameters.Add("@openingDR", SqlDbType.Decimal).Value = Convert.ToDecimal(e.NewValues["openingDR"].ToString());
+
+            command.Parameters.Add("@openingCR", SqlDbType.Decimal).Value = Convert.ToDecimal(e.NewValues["openingCR"].ToString());
+
+            command.ExecuteNonQuery();
+        }
+        finally
+        {
+            command.Dispose();
+            con.Close();
+            con.Dispose();
+        }
         // After the update, the data source is re-pointed at the chosen account so the grid
         // reloads with it.
         SqlDsAccountGroup.SelectParameters.Clear();
         SqlDsAccountGroup.SelectParameters.Add("ReferenceID", txtAccountName_hidden.Value.ToString());
-        SqlDsAccountGroup.SelectCommand = "select a.mainAccount_Name as AccountName,a.MainAccount_ReferenceID,a.MainAccount_accountCode as AccountCode,b.MainAccountSummary_MainAccountID,b.MainAccountSummary_OpeningDr as openingCR,b.MainAccountSummary_OpeningCr as openingDR from Master_MainAccount as a, Trans_MainAccountSummary as b where b.MainAccountSummary_MainAccountID='307' or a.MainAccount_ReferenceID=@ReferenceID";
+        SqlDsAccountGroup.SelectCommand = "select a.mainAccount_Name as AccountName,a.MainAccount_ReferenceID,a.MainAccount_accountCode as AccountCode,b.MainAccountSummary_MainAccountID,b.MainAccountSummary_OpeningDr as openingDR,b.MainAccountSummary_OpeningCr as openingCR from Master_MainAccount as a, Trans_MainAccountSummary as b where b.MainAccountSummary_MainAccountID=a.MainAccount_ReferenceID and a.MainAccount_ReferenceID=@ReferenceID";
         
     }
     protected void AccountGroup_ParseValue(object sender, DevExpress.Web.Data.ASPxParseValueEventArgs e)
@@ -155,7 +158,7 @@ public partial class management_AccountSummary : System.Web.UI.Page
         // culture, or the edit fails with this message.
         if (e.FieldName == "openingDR" && e.Value != null)
         {
-            if (e.Value == "")
+            if (e.Value.ToString() == "")
             {
                 try
                 {
@@ -183,7 +186,7 @@ public partial class management_AccountSummary : System.Web.UI.Page
         if (e.FieldName == "openingCR" && e.Value != null)
         {
             
-            if (e.Value == "")
+            if (e.Value.ToString() == "")
             {
                 try
                 {
@@ -228,18 +231,24 @@ public partial class management_AccountSummary : System.Web.UI.Page
         SqlConnection con = new SqlConnection(ConfigurationSettings.AppSettings["DBConnectionDefault"]);
         con.Open();
         SqlCommand command = new SqlCommand("InsertTransMainAccountSummary", con);
-        command.CommandType = CommandType.StoredProcedure;
-        command.Parameters.Add("@FinancialYear", SqlDbType.VarChar).Value = "2009-2010";
-        // An empty hidden value, meaning no account was chosen, makes Convert.ToInt64 throw before
-        // anything is inserted.
-        command.Parameters.Add("@MainAccount_ReferenceID", SqlDbType.BigInt).Value = Convert.ToInt64(txtAccountName_hidden.Value.ToString());
-        // Unlike the update, insert sends the parsed decimals as text, so 500 goes as "500".
-        command.Parameters.Add("@openingDR", SqlDbType.VarChar).Value = e.NewValues["openingDR"].ToString();
-        command.Parameters.Add("@openingCR", SqlDbType.VarChar).Value = e.NewValues["openingCR"].ToString();
-        command.ExecuteNonQuery();
-        command.Dispose();
-        con.Close();
-        con.Dispose();
+        try
+        {
+            command.CommandType = CommandType.StoredProcedure;
+            command.Parameters.Add("@FinancialYear", SqlDbType.VarChar).Value = HttpContext.Current.Session["LastFinYear"].ToString();
+            // An empty hidden value, meaning no account was chosen, makes Convert.ToInt64 throw before
+            // anything is inserted.
+            command.Parameters.Add("@MainAccount_ReferenceID", SqlDbType.BigInt).Value = Convert.ToInt64(txtAccountName_hidden.Value.ToString());
+            // Unlike the update, insert sends the parsed decimals as text, so 500 goes as "500".
+            command.Parameters.Add("@openingDR", SqlDbType.VarChar).Value = e.NewValues["openingDR"].ToString();
+            command.Parameters.Add("@openingCR", SqlDbType.VarChar).Value = e.NewValues["openingCR"].ToString();
+            command.ExecuteNonQuery();
+        }
+        finally
+        {
+            command.Dispose();
+            con.Close();
+            con.Dispose();
+        }
 
     
     }

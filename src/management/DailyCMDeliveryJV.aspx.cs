@@ -79,8 +79,8 @@ public partial class management_DailyCMDeliveryJV : System.Web.UI.Page
             {
                 if (dsInst.Tables[0].Rows.Count > 0) GvDateDtl.JSProperties["cpShowUpdateDeleteStatus"] = dsInst.Tables[0].Rows[0][0].ToString();
             }
+            dsInst.Dispose();
         }
-        dsInst.Dispose();
     }   
 
     protected void GvDateDtl_CustomCallback(object sender, ASPxGridViewCustomCallbackEventArgs e)

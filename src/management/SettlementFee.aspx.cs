@@ -24,6 +24,8 @@ public partial class management_SettlementFee : System.Web.UI.Page, System.Web.S
         if (System.Web.HttpContext.Current.Session["userid"] == null)
         {
             Page.ClientScript.RegisterStartupScript(GetType(), "SighOff", "<script>SignOff();</script>");
+            ServiceTaxGrid.Visible = false;
+            return;
         }
         DBEngine myObj = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 

@@ -236,7 +236,8 @@ public partial class management_frm_insurancecommissionslab_Add : System.Web.UI.
 
 
                 UpdateSlab = UpdateSlab + ",InsCommissionSlab_ModifyUser=" + HttpContext.Current.Session["userid"].ToString() + ",InsCommissionSlab_ModifyDateTime=getdate()," +
-                      "InsCommissionSlab_EffctiveFrom='" + txtFromDate.Value + "',InsCommissionSlab_EffectiveTo='" + txtToDate.Value + "' ";
+                      "InsCommissionSlab_EffctiveFrom=" + (txtFromDate.Value == null ? "null" : "'" + txtFromDate.Date.ToString("yyyy-MM-dd") + "'") +
+                      ",InsCommissionSlab_EffectiveTo=" + (txtToDate.Value == null ? "null" : "'" + txtToDate.Date.ToString("yyyy-MM-dd") + "'") + " ";
 
 
 
@@ -262,16 +263,13 @@ public partial class management_frm_insurancecommissionslab_Add : System.Web.UI.
                             delStr++;
                         }
                     }
-                    if (delStr > 0)
+                    string[,] ResultID = oDBEngine.GetFieldValue(" Master_InsCommissionSlab ", " Top 1 InsCommissionSlab_ID ", " InsCommissionSlab_Code='" + slabCodeValue + "' and InsCommissionSlab_ID > " + slabId + "  and InsCommissionSlab_Type='" + slabTypeValue + "' ", 1, " InsCommissionSlab_MinPPT,InsCommissionSlab_MinAmount,InsCommissionSlab_MaxAmount ");
+
+
+
+                    if (ResultID[0, 0] != "n")
                     {
-                        string[,] ResultID = oDBEngine.GetFieldValue(" Master_InsCommissionSlab ", " Top 1 InsCommissionSlab_ID ", " InsCommissionSlab_Code='" + slabCodeValue + "' and InsCommissionSlab_ID > " + slabId + "  and InsCommissionSlab_Type='" + slabTypeValue + "' ", 1, " InsCommissionSlab_MinPPT,InsCommissionSlab_MinAmount,InsCommissionSlab_MaxAmount ");
-
-
-
-                        if (ResultID[0, 0] != "n")
-                        {
-                            Id = ResultID[0, 0];
-                        }
+                        Id = ResultID[0, 0];
                     }
 
                     string UpdateSlab1 = updateField1 + "='" + Convert.ToString(Convert.ToDecimal(txtmax.Text) + Convert.ToDecimal("0.01")) + "'";
@@ -378,60 +376,68 @@ public partial class management_frm_insurancecommissionslab_Add : System.Web.UI.
         objCmd.CommandType = CommandType.StoredProcedure;
         SqlParameter objsqlval = new SqlParameter("@ResultSlab", SqlDbType.Char, 1);
         objsqlval.Direction = ParameterDirection.Output;
-        objCmd.Parameters.AddWithValue("@InsCommissionSlab_Code", txtslabcode.Text.ToString());
-        objCmd.Parameters.AddWithValue("@InsCommissionSlab_Type", ddltype.SelectedItem.Value);
-        objCmd.Parameters.AddWithValue("@InsCommissionSlab_MinAmount", (txtmin.Text.ToString()));
-        objCmd.Parameters.AddWithValue("@InsCommissionSlab_MaxAmount", (txtmax.Text.ToString()));
-        objCmd.Parameters.AddWithValue("@InsCommissionSlab_MinPPT", txtmint.Text);
-        objCmd.Parameters.AddWithValue("@InsCommissionSlab_MaxPPT", txtmaxt.Text);
-        if (txtrate.Text != "")
+        try
         {
-            objCmd.Parameters.AddWithValue("@InsCommissionSlab_Rate", Convert.ToDecimal(txtrate.Text));
-        }
-        else
-        {
-            objCmd.Parameters.AddWithValue("@InsCommissionSlab_Rate", Convert.ToDecimal("0"));
-        }
-        if (txtfixedamt.Text != "")
-        {
-            objCmd.Parameters.AddWithValue("@InsCommissionSlab_FixedAmount", Convert.ToDecimal(txtfixedamt.Text));
-        }
-        else
-        {
-            objCmd.Parameters.AddWithValue("@InsCommissionSlab_FixedAmount", Convert.ToDecimal("0"));
-        }
-        objCmd.Parameters.AddWithValue("@InsCommissionSlab_CreateUser", Convert.ToInt32(HttpContext.Current.Session["userid"].ToString()));
-        objCmd.Parameters.AddWithValue("@InsCommissionSlab_Notes", txtNote.Text);
-        if (txtORC.Text == "")
-        {
-            objCmd.Parameters.AddWithValue("@InsCommissionSlab_ORC", 0);
-        }
-        else
-        {
-            objCmd.Parameters.AddWithValue("@InsCommissionSlab_ORC", txtORC.Text);
-        }
-        if (Request.QueryString["id"].ToString().Trim() == "ADD")
-        {
-            objCmd.Parameters.AddWithValue("@EntryType", "Add");
-        }
-        else
-        {
-            objCmd.Parameters.AddWithValue("@EntryType", "Edit");
-        }
+            objCmd.Parameters.AddWithValue("@InsCommissionSlab_Code", txtslabcode.Text.ToString());
+            objCmd.Parameters.AddWithValue("@InsCommissionSlab_Type", ddltype.SelectedItem.Value);
+            objCmd.Parameters.AddWithValue("@InsCommissionSlab_MinAmount", (txtmin.Text.ToString()));
+            objCmd.Parameters.AddWithValue("@InsCommissionSlab_MaxAmount", (txtmax.Text.ToString()));
+            objCmd.Parameters.AddWithValue("@InsCommissionSlab_MinPPT", txtmint.Text);
+            objCmd.Parameters.AddWithValue("@InsCommissionSlab_MaxPPT", txtmaxt.Text);
+            if (txtrate.Text != "")
+            {
+                objCmd.Parameters.AddWithValue("@InsCommissionSlab_Rate", Convert.ToDecimal(txtrate.Text));
+            }
+            else
+            {
+                objCmd.Parameters.AddWithValue("@InsCommissionSlab_Rate", Convert.ToDecimal("0"));
+            }
+            if (txtfixedamt.Text != "")
+            {
+                objCmd.Parameters.AddWithValue("@InsCommissionSlab_FixedAmount", Convert.ToDecimal(txtfixedamt.Text));
+            }
+            else
+            {
+                objCmd.Parameters.AddWithValue("@InsCommissionSlab_FixedAmount", Convert.ToDecimal("0"));
+            }
+            objCmd.Parameters.AddWithValue("@InsCommissionSlab_CreateUser", Convert.ToInt32(HttpContext.Current.Session["userid"].ToString()));
+            objCmd.Parameters.AddWithValue("@InsCommissionSlab_Notes", txtNote.Text);
+            if (txtORC.Text == "")
+            {
+                objCmd.Parameters.AddWithValue("@InsCommissionSlab_ORC", 0);
+            }
+            else
+            {
+                objCmd.Parameters.AddWithValue("@InsCommissionSlab_ORC", txtORC.Text);
+            }
+            if (Request.QueryString["id"].ToString().Trim() == "ADD")
+            {
+                objCmd.Parameters.AddWithValue("@EntryType", "Add");
+            }
+            else
+            {
+                objCmd.Parameters.AddWithValue("@EntryType", "Edit");
+            }
 
-        objCmd.Parameters.AddWithValue("@InsurerCompany", txtInsurerCompany_hidden.Value);
-        objCmd.Parameters.AddWithValue("@InsurerScheme", txtScheme_hidden.Value);
-        objCmd.Parameters.AddWithValue("@Mode", drpTranMode.SelectedItem.Value);
-        objCmd.Parameters.AddWithValue("@SlabType", Session["SlabType"].ToString());
+            objCmd.Parameters.AddWithValue("@InsurerCompany", txtInsurerCompany_hidden.Value);
+            objCmd.Parameters.AddWithValue("@InsurerScheme", txtScheme_hidden.Value);
+            objCmd.Parameters.AddWithValue("@Mode", drpTranMode.SelectedItem.Value);
+            objCmd.Parameters.AddWithValue("@SlabType", Session["SlabType"].ToString());
 
-        objCmd.Parameters.AddWithValue("@InsCommissionSlab_EffctiveFrom", txtFromDate.Value);
-        objCmd.Parameters.AddWithValue("@InsCommissionSlab_EffectiveTo", txtToDate.Value);
+            objCmd.Parameters.AddWithValue("@InsCommissionSlab_EffctiveFrom", txtFromDate.Value);
+            objCmd.Parameters.AddWithValue("@InsCommissionSlab_EffectiveTo", txtToDate.Value);
         
-        objCmd.Parameters.Add(objsqlval);
+            objCmd.Parameters.Add(objsqlval);
 
 
 
-        objCmd.ExecuteNonQuery();
+            objCmd.ExecuteNonQuery();
+        }
+        finally
+        {
+            objCmd.Dispose();
+            objConn.Close();
+        }
 
        
         string SaveMode = "";

@@ -444,6 +444,7 @@ public partial class management_fee : System.Web.UI.Page, System.Web.SessionStat
         else
         {
 
+            SqlConnection transaction_connection = null;
             try
             {
                 string chk = "";
@@ -472,7 +473,7 @@ public partial class management_fee : System.Web.UI.Page, System.Web.SessionStat
                     #region using Stored Procedure
 
                     string TransConnection = ConfigurationSettings.AppSettings["DBConnectionDefault"];
-                    SqlConnection transaction_connection = new SqlConnection(TransConnection);
+                    transaction_connection = new SqlConnection(TransConnection);
                     transaction_connection.Open();
 
                     // command
@@ -533,8 +534,8 @@ public partial class management_fee : System.Web.UI.Page, System.Web.SessionStat
                         cmd.Parameters.AddWithValue("@SebiFee_GnAcCodeST", "");
                     }
                     // These checks test only whether the list has items, not whether an item is
-                    // selected. SelectedItem can still be null here, and then the exception is
-                    // swallowed by the catch below.
+                    // selected. SelectedItem can still be null here, and then the catch below
+                    // tells the user that nothing was saved.
                     if (ddlrsubacc.Items.Count != 0)
                     {
                         cmd.Parameters.AddWithValue("@SebiFee_SbAcCode", ddlrsubacc.SelectedItem.Value);
@@ -596,10 +597,17 @@ public partial class management_fee : System.Web.UI.Page, System.Web.SessionStat
             }
             catch (Exception e1)
             {
+                this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript3", "<script>alert('The fee could not be saved.');</script>");
+                return;
+            }
+            finally
+            {
+                if (transaction_connection != null)
+                    transaction_connection.Close();
             }
         }
-        // The parent popup closes after every save attempt, including a rejected duplicate and a
-        // failed insert.
+        // The parent popup closes after every save attempt, including a rejected duplicate, but
+        // not after a failed insert.
         this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript2", "<script>parent.editwin.close();</script>");
 
     }
