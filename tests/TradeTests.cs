@@ -73,6 +73,10 @@ public class TradeTests
         Assert.True(edit.Has("PageLoad_Edit('2')"));
         Assert.True(b.Click(edit, "btnUpdate", "Update", F("txtqty", "2000", "txtrate", "1499")).Has("closepopup('2')"));
         Assert.Equal(2000m, Db.Scalar($"select exchangetrades_unitpricequantity {mine} and exchangetrades_id = {id}"));
+
+        // Session expired: the popup in edit mode signs off instead of failing on the missing values.
+        var expired = new Browser("").Get($"management/Frm_TradeEntryNSEpopup.aspx?type=Edit&id={id}&date=14-12-2026");
+        Assert.True(expired.Status == HttpStatusCode.OK && expired.Has("SignOff()"));
     }
 
     [Fact]
@@ -128,6 +132,7 @@ public class TradeTests
         var period = b.Click(page, "btngenerate", "Go", F("ddldate", "1", "dtfrom", "13-12-2026", "dtto", "14-12-2026"));
         Assert.True(period.Has("CallPeriod()"));
         var status = b.Click(period, "btnPeriod", "x");
+        Assert.True(b.Click(period, "btnhtmlcreate", "x").Has("Z" + Seg));
         Assert.True(status.Has("Trade Processed Successfully For Date : 13/12/2026") && status.Has("Certain Clients Could Not Be Found For Date : 14/12/2026"));
 
         Assert.True(Callback(b, page, "Clients~C01-Ann;5,C02-Bob;7").Has("Clients~'C01','C02'"));

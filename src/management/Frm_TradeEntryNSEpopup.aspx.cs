@@ -39,7 +39,10 @@ public partial class management_tradeentryNSEpopup : System.Web.UI.Page, System.
     protected void Page_Load(object sender, EventArgs e)
     {
         if (HttpContext.Current.Session["userid"] == null)
+        {
             this.Page.ClientScript.RegisterStartupScript(this.GetType(), "SighOff", "<script>SignOff();</script>");
+            return;
+        }
 
         if (!IsPostBack)
         {
@@ -191,7 +194,7 @@ public partial class management_tradeentryNSEpopup : System.Web.UI.Page, System.
         System.Data.DataTable dtModify = new System.Data.DataTable();
         string tradeId = Request.QueryString["id"].ToString().Trim().Replace("'", "''");
 
-        dtModify = oDBEngine.GetDataTable("Trans_ExchangeTrades", "ExchangeTrades_OrderNumber,ExchangeTrades_TradeNumber,ExchangeTrades_UnitPriceQuantity,ExchangeTrades_UnitPrice,case when isnull(ExchangeTrades_SecurityStrikePrice,0)=0.0 then isnull(rtrim(ltrim(ExchangeTrades_SecuritySymbol)),'')+' '+isnull(rtrim(ltrim(ExchangeTrades_SecuritySeries)),rtrim(isnull(ExchangeTrades_SecurityCode,'')))+' '+convert(varchar(9),ExchangeTrades_SecurityExpiry,6) else isnull(rtrim(ltrim(ExchangeTrades_SecuritySymbol)),'')+' '+isnull(rtrim(ltrim(ExchangeTrades_SecuritySeries)),rtrim(isnull(ExchangeTrades_SecurityCode,'')))+' '+convert(varchar(9),ExchangeTrades_SecurityExpiry,6)+' '+cast(cast(round(ExchangeTrades_SecurityStrikePrice,2) as numeric(28,2)) as varchar) end as TickerSymbol,ExchangeTrades_ProductSeriesID,ExchangeTrades_TradeCategory,ExchangeTrades_Remarks", "isnull(ExchangeTrades_TransactionType,'')='ENTRD' and (ExchangeTrades_ID='" + tradeId + "' or ExchangeTrades_CounterPartyID='" + tradeId + "') and ExchangeTrades_TradeDate='" + dtFor.Value + "' and ExchangeTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and ExchangeTrades_Segment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  ExchangeTrades_CompanyID='" + Session["LastCompany"].ToString() + "' and ExchangeTrades_CustTransactionID is null", "ExchangeTrades_Id");
+        dtModify = oDBEngine.GetDataTable("Trans_ExchangeTrades", "ExchangeTrades_OrderNumber,ExchangeTrades_TradeNumber,ExchangeTrades_UnitPriceQuantity,ExchangeTrades_UnitPrice,case when isnull(ExchangeTrades_SecurityStrikePrice,0)=0.0 then isnull(rtrim(ltrim(ExchangeTrades_SecuritySymbol)),'')+' '+isnull(rtrim(ltrim(ExchangeTrades_SecuritySeries)),rtrim(isnull(ExchangeTrades_SecurityCode,'')))+' '+convert(varchar(9),ExchangeTrades_SecurityExpiry,6) else isnull(rtrim(ltrim(ExchangeTrades_SecuritySymbol)),'')+' '+isnull(rtrim(ltrim(ExchangeTrades_SecuritySeries)),rtrim(isnull(ExchangeTrades_SecurityCode,'')))+' '+convert(varchar(9),ExchangeTrades_SecurityExpiry,6)+' '+cast(cast(round(ExchangeTrades_SecurityStrikePrice,2) as numeric(28,2)) as varchar) end as TickerSymbol,ExchangeTrades_ProductSeriesID,ExchangeTrades_TradeCategory,ExchangeTrades_Remarks", "isnull(ExchangeTrades_TransactionType,'')='ENTRD' and (ExchangeTrades_ID='" + tradeId + "' or ExchangeTrades_CounterPartyID='" + tradeId + "') and ExchangeTrades_TradeDate='" + dtFor.Date.ToString("yyyyMMdd") + "' and ExchangeTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and ExchangeTrades_Segment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  ExchangeTrades_CompanyID='" + Session["LastCompany"].ToString() + "' and ExchangeTrades_CustTransactionID is null", "ExchangeTrades_Id");
 
         if (dtModify.Rows.Count > 0)
         {

@@ -194,6 +194,7 @@ public partial class management_tradeentryNSE : System.Web.UI.Page,System.Web.Se
                 if (value[0, 0] != "n")
                 {
                     System.Web.UI.ScriptManager.RegisterStartupScript(this, this.GetType(), "contract no", "alert('Contract No. Already Generated');", true);
+                    return;
 
                 }
                 else

@@ -224,6 +224,7 @@ public partial class management_Trade_Processingiframe : System.Web.UI.Page, Sys
             // and 2. If todate is before fromdate the count is negative and nothing runs.
             int aa = Convert.ToInt32(t.TotalDays);
             string d = dtfrom.Value.ToString();
+            Session["datasetall"] = null;
 
             for (int i = 0; i <= aa; i++)
             {
@@ -345,6 +346,7 @@ public partial class management_Trade_Processingiframe : System.Web.UI.Page, Sys
                 }
                 else
                 {
+                    AddInTable();
                     if (ddlaction.SelectedItem.Value.ToString().Trim() == "0")
                     {
 
@@ -662,8 +664,8 @@ public partial class management_Trade_Processingiframe : System.Web.UI.Page, Sys
 
     }
     /// <summary>
-    /// On the first call it copies Table 0 of the current dataset. Later calls append rows to the
-    /// table already in Session, which persists across requests until it is cleared.
+    /// On the first call it copies Table 1 (the missing list) of the current dataset. Later calls append rows to the
+    /// table already in Session, which persists across requests until the next range run clears it.
     /// </summary>
     private void AddInTable()
     {
@@ -673,13 +675,13 @@ public partial class management_Trade_Processingiframe : System.Web.UI.Page, Sys
         DataTable dsmsg = new DataTable();
         if (Session["datasetall"] == null)
         {
-            dsmsg = ((DataSet)ViewState["dataset"]).Tables[0].Copy();
+            dsmsg = ((DataSet)ViewState["dataset"]).Tables[1].Copy();
         }
         else
         {
             dsmsg = (DataTable)Session["datasetall"];
 
-            DataTable dststatus = ((DataSet)ViewState["dataset"]).Tables[0];
+            DataTable dststatus = ((DataSet)ViewState["dataset"]).Tables[1];
 
             for (int i = 0; i < dststatus.Rows.Count; i++)
             {
