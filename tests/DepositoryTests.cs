@@ -41,6 +41,11 @@ public class DepositoryTests
         Assert.True(b.Click(page, "btnsave", "Save").Has("alert('There is no record in grid')"));
 
         var shown = b.Post(page, Choose(ben, "S1"));
+        // A session that has expired gets the sign-off script, on a request and on Show or Save.
+        var expired = new Browser("");
+        Assert.True(expired.Get(Book).Has("SignOff();"));
+        Assert.True(expired.Post(page, Choose(ben, "S1")).Has("SignOff();"));
+        Assert.True(expired.Click(shown, "btnsave", "Save", new Dictionary<string, string> { ["txt_totalNoOfInst"] = "2" }).Has("SignOff();"));
         Assert.True(shown.Has("Asha " + ben) && shown.Has("1500.00") && shown.Has("value=\"1,255.00\"") && shown.Has("sign" + ben + ".png"), shown.Html);
         var cleared = b.Click(shown, "btnrefresh", "Refresh");
         Assert.False(cleared.Has(">Asha " + ben + "<"));
@@ -70,8 +75,9 @@ public class DepositoryTests
     [Fact]
     public void ReceiptBookShowsCdslClient()
     {
+        // Opened on 29 February: the next AMC date falls in a year that may have no 29 February.
         string no = Rnd.Next(10000000, 99999999).ToString(), boid = "12099900" + no;
-        Db.Exec($"insert into master_cdslclients (cdslclients_dpid, cdslclients_boid, cdslclients_firstholdername, cdslclients_branchid, cdslclients_accountopeningdate) values ('12099900', '{boid}', 'Ravi {no}', 1, '2021-03-10')");
+        Db.Exec($"insert into master_cdslclients (cdslclients_dpid, cdslclients_boid, cdslclients_firstholdername, cdslclients_branchid, cdslclients_accountopeningdate) values ('12099900', '{boid}', 'Ravi {no}', 1, '2024-02-29')");
         Db.Exec($"insert into trans_cdslholding (cdslholding_boid, cdslholding_isin, cdslholding_holdingdate, cdslholding_quantity, cdslholding_closingrate) values ('{boid}', 'INE000000002', '2026-01-05', 4, 50)");
         Db.Exec($"insert into trans_dpslipsusage (dpslipsusage_dpid, dpslipsusage_benid, dpslipsusage_sliptype, dpslipsusage_slipnumber) values ('12099900', '{no}', '1', 'C1')");
         var b = new Browser(SignIn + "1");
@@ -91,6 +97,9 @@ public class DepositoryTests
             var page = b.Get("management/OfflineClient_FirstHolder.aspx");
             Assert.Equal("Asha Rao", page.Fields["FirstHolderName"]);
             Assert.Equal("Y", page.Fields["FirstHolderSMSFacility"]);
+            var expired = new Browser("");
+            Assert.True(expired.Get("management/OfflineClient_FirstHolder.aspx").Has("SignOff();"));
+            Assert.True(expired.Click(page, "btnSave", "Save").Has("SignOff();"));
             b.Click(page, "btnSave", "Save", new Dictionary<string, string> { ["FirstHolderName"] = "Asha M Rao", ["FirstHolderSMSFacility"] = "N" });
 
             var reopened = b.Get("management/OfflineClient_FirstHolder.aspx");
@@ -123,6 +132,8 @@ public class DepositoryTests
         var listed = Upload("b.png", 2000);
         Assert.True(listed.Has(">1000<") && listed.Has(">2000<"), listed.Html);
         Assert.True(Upload("big.png", 70000).Has("File size exceeds"));
+        var none = b.PostBack(b.PostBack(b.Get(url), "NSDLOfflineAccSig", "NEW:"), "NSDLOfflineAccSig", "UPD:");
+        Assert.Equal(System.Net.HttpStatusCode.OK, none.Status);
         Assert.Equal(2L, Db.Scalar($"select count(*) from trans_nsdlofflinesignature where nsdlofflinesignature_accountid = {key}"));
 
         string first = (string)Db.Scalar($"select nsdlofflinesignature_location from trans_nsdlofflinesignature where nsdlofflinesignature_accountid = {key} order by nsdlofflinesignature_id limit 1");

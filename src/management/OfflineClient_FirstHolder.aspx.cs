@@ -30,9 +30,9 @@ public partial class management_OfflineClient_FirstHolder : System.Web.UI.Page
             if (Request.QueryString["id"] == "ADD")
             {
                 DisableTabPages();
-                base.OnPreInit(e);
             }            
         }
+        base.OnPreInit(e);
     } // PAGE INIT FUNCTION
 
     public void DisableTabPages()
@@ -68,6 +68,11 @@ public partial class management_OfflineClient_FirstHolder : System.Web.UI.Page
     #endregion
     protected void Page_Load(object sender, EventArgs e)
     {
+        if (Session["userid"] == null)
+        {
+            ClientScript.RegisterStartupScript(GetType(), "SighOff", "<script>SignOff();</script>");
+            return;
+        }
         if (Session["DataInserted"] != null)
         {
             DataInserted = (DataSet)Session["DataInserted"];
@@ -155,6 +160,7 @@ public partial class management_OfflineClient_FirstHolder : System.Web.UI.Page
 
     private void AddDataToXMLFile_FirstHolder()
     {
+        if (NsdlOfflineAccountNew == null) return;
         // FIRST HOLDER
         NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_FirstHolderName"] = FirstHolderName.Text.Trim();
         NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_FirstHolderFatherHusbandName"] = FirstHolderFatherHusbandName.Text.Trim();
@@ -217,6 +223,6 @@ public partial class management_OfflineClient_FirstHolder : System.Web.UI.Page
             }
         }
         catch (System.Exception ex)
-        { }
+        { ClientScript.RegisterStartupScript(GetType(), "XmlError", "<script>alert('The saved client details could not be read');</script>"); }
     }
 }

@@ -17,8 +17,8 @@ public partial class management_OfflineClient_POADetail : System.Web.UI.Page
         if (!IsPostBack && Request.QueryString["id"] == "ADD")
         {
             DisableTabPages();
-            base.OnPreInit(e);
         }
+        base.OnPreInit(e);
     }
 
     /// <summary>

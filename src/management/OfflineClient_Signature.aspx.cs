@@ -30,8 +30,8 @@ public partial class management_OfflineClient_Signature : System.Web.UI.Page, Sy
         if (!IsPostBack && Request.QueryString["id"] == "ADD")
         {
             DisableTabPages();
-            base.OnPreInit(e);
         }
+        base.OnPreInit(e);
 
     }
 
@@ -91,8 +91,9 @@ public partial class management_OfflineClient_Signature : System.Web.UI.Page, Sy
 
     protected void NSDLOfflineAccSig_RowInserting(object sender, DevExpress.Web.Data.ASPxDataInsertingEventArgs e)
     {
-        string m_strFileName = Session["location"].ToString();
+        string m_strFileName = Convert.ToString(Session["location"]);
         Session["location"] = null;
+        if (m_strFileName == "") return;
         int accountId = int.Parse(HttpContext.Current.Session["KeyVal"].ToString());
         int createUser = int.Parse(HttpContext.Current.Session["userid"].ToString());
         string createDate = oDBEngine.GetDate().ToString();
@@ -113,6 +114,7 @@ public partial class management_OfflineClient_Signature : System.Web.UI.Page, Sy
             AccSigDataSource.InsertParameters.Add("FileSize", TypeCode.Int32, fileSize1.ToString());
             AccSigDataSource.InsertParameters.Add("createUser", TypeCode.Int32, createUser.ToString());
         }
+        Directory.Delete(objFile1.DirectoryName, true);
     }
     protected void selectSignatureFile_uploadComplete(object sender, DevExpress.Web.ASPxUploadControl.FileUploadCompleteEventArgs e)
     {

@@ -63,6 +63,7 @@ public partial class management_frmNsdl_InstrunctionSlipsReceiptBook : System.We
         if (HttpContext.Current.Session["userid"] == null)
         {
             Page.ClientScript.RegisterStartupScript(this.GetType(), "SighOff", "<script>SignOff();</script>");
+            return;
         }
         if (!ClientScript.IsStartupScriptRegistered("Today"))
         {
@@ -290,22 +291,22 @@ public partial class management_frmNsdl_InstrunctionSlipsReceiptBook : System.We
                     int curyear = (oDBEngine.GetDate()).Year;
                     if (mm < curmonth)
                     {
-                        DateTime dt = new DateTime(curyear + 1, mm, dd);
+                        DateTime dt = dtformat.AddYears(curyear + 1 - dtformat.Year);
                         lblnxtamc.Text = dt.ToString("dd MMM yyyy");
                     }
                     else if (mm > curmonth)
                     {
-                        DateTime dt = new DateTime(curyear, mm, dd);
+                        DateTime dt = dtformat.AddYears(curyear - dtformat.Year);
                         lblnxtamc.Text = dt.ToString("dd MMM yyyy");
                     }
                     else if ((mm == curmonth) && (dd < curday))
                     {
-                        DateTime dt = new DateTime(curyear + 1, mm, dd);
+                        DateTime dt = dtformat.AddYears(curyear + 1 - dtformat.Year);
                         lblnxtamc.Text = dt.ToString("dd MMM yyyy");
                     }
                     else
                     {
-                        DateTime dt = new DateTime(curyear, mm, dd);
+                        DateTime dt = dtformat.AddYears(curyear - dtformat.Year);
                         lblnxtamc.Text = dt.ToString("dd MMM yyyy");
                     }
                 }
@@ -368,6 +369,7 @@ public partial class management_frmNsdl_InstrunctionSlipsReceiptBook : System.We
     }
     protected void btnshow_Click(object sender, EventArgs e)
     {
+        if (HttpContext.Current.Session["userid"] == null) return;
         if (!ClientScript.IsStartupScriptRegistered("Today"))
         {
             Page.ClientScript.RegisterStartupScript(this.GetType(), "validate", "<script>PageLoad();</script>");
@@ -489,6 +491,7 @@ public partial class management_frmNsdl_InstrunctionSlipsReceiptBook : System.We
 
     protected void btnsave_Click(object sender, EventArgs e)
     {
+        if (HttpContext.Current.Session["userid"] == null) return;
         if (lblclientname.Text != "")
         {
             int exec;
