@@ -52,6 +52,7 @@ public class DepositoryTests
         Assert.Equal("", cleared.Fields["txtclient"]);
 
         shown = b.Post(cleared, Choose(ben, "S1"));
+        Assert.True(b.Click(shown, "btnsave", "Save", new Dictionary<string, string> { ["txt_totalNoOfInst"] = "" }).Has("alert('Please enter the number of instructions')"));
         var saved = b.Click(shown, "btnsave", "Save", new Dictionary<string, string> { ["txt_totalNoOfInst"] = "2" });
         Assert.Equal(System.Net.HttpStatusCode.Found, saved.Status);
         Assert.True(saved.Has("slipsinwardregister.aspx"));

@@ -494,7 +494,12 @@ public partial class management_frmNsdl_InstrunctionSlipsReceiptBook : System.We
         if (HttpContext.Current.Session["userid"] == null) return;
         if (lblclientname.Text != "")
         {
-            int exec;
+            int exec, instructions;
+            if (!int.TryParse(txt_totalNoOfInst.Text, out instructions))
+            {
+                ScriptManager.RegisterStartupScript(HttpContext.Current.Handler as Page, HttpContext.Current.GetType(), "di", "alert('Please enter the number of instructions');", true);
+                return;
+            }
             SqlConnection con = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]);
             if (con.State == ConnectionState.Open)
             {
@@ -513,7 +518,7 @@ public partial class management_frmNsdl_InstrunctionSlipsReceiptBook : System.We
             cmd.Parameters.AddWithValue("@SlipsInwardRegister_ReceiptDateTime", dtRecDateTime);
             cmd.Parameters.AddWithValue("@SlipsInwardRegister_SlipType", Convert.ToInt16(ddlSlipType.SelectedItem.Value));
             cmd.Parameters.AddWithValue("@SlipsInwardRegister_SlipNumber", txtSlip.Text);
-            cmd.Parameters.AddWithValue("@SlipsInwardRegister_Instructions", Convert.ToInt32(txt_totalNoOfInst.Text));
+            cmd.Parameters.AddWithValue("@SlipsInwardRegister_Instructions", instructions);
             cmd.Parameters.AddWithValue("@SlipsInwardRegister_Status", "0");
             cmd.Parameters.AddWithValue("@SlipsInwardRegister_Reason", "");
             DateTime dtTransDate = Convert.ToDateTime(dtTransaction.Value);
@@ -527,7 +532,8 @@ public partial class management_frmNsdl_InstrunctionSlipsReceiptBook : System.We
             cmd.Parameters.AddWithValue("@SlipsInwardRegister_ModifyUser", Convert.ToInt32("0"));
             cmd.Parameters.AddWithValue("@SlipsInwardRegister_ModifyDateTime", System.DBNull.Value);
 
-            exec = cmd.ExecuteNonQuery();
+            try { exec = cmd.ExecuteNonQuery(); }
+            finally { con.Close(); }
             if (exec > 0)
             {
                 con.Close();
