@@ -108,6 +108,15 @@ public class AccountFeeTests
         b.Click(edit, "btnSave", "Save", F("txtmax", "6000"));
         Assert.Equal($"{letters}001:0.01-6000.00 {letters}001:6000.01-999999999999.00 {letters}002:0.01-999999999999.00", Db.Scalar(slabs));
         Assert.Equal("2026-04-01|2027-03-31", Db.Scalar($"select inscommissionslab_effctivefrom::date || '|' || inscommissionslab_effectiveto::date from master_inscommissionslab where inscommissionslab_id = {id}"));
+
+        // terms 1-10 and 11-100 without dates; the last slab of the first term range is edited and leaves the other range as it is
+        var terms = b.Click(b.Get("management/frm_insurancecommissionslab_Add.aspx?id=ADD"), "btnSave", "Save", new Dictionary<string, string>(form) { ["txtmaxt"] = "10", ["txtFromDate"] = "", ["txtToDate"] = "" });
+        b.Click(terms, "btnSave", "Save", F("txtmint", "11", "txtmaxt", "100", "txtFromDate", "", "txtToDate", ""));
+        string ranges = $"select string_agg(inscommissionslab_minppt || '-' || inscommissionslab_maxppt || ':' || inscommissionslab_minamount || ':' || inscommissionslab_rate || ':' || coalesce(inscommissionslab_effctivefrom::text, 'none'), ' ' order by inscommissionslab_id) from master_inscommissionslab where inscommissionslab_code = '{letters}003'";
+        Assert.Equal("1-10:0.01:5.0000:none 11-100:0.01:0.0000:none", Db.Scalar(ranges));
+        var last = Db.Scalar($"select min(inscommissionslab_id) from master_inscommissionslab where inscommissionslab_code = '{letters}003'");
+        Assert.Equal(System.Net.HttpStatusCode.OK, b.Click(b.Get("management/frm_insurancecommissionslab_Add.aspx?id=" + last), "btnSave", "Save", F("txtrate", "6")).Status);
+        Assert.Equal("1-10:0.01:6.0000:none 11-100:0.01:0.0000:none", Db.Scalar(ranges));
     }
 
     [Fact]

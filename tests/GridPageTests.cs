@@ -107,8 +107,11 @@ public class GridPageTests
             Assert.NotNull(Row(browser.PostBack(page, "ServiceTaxGrid", "CB:", new Dictionary<string, string> { ["cmbExport"] = null }), "0.0333"));
 
             // an expired session gets the sign-off script, not an error
-            var expired = new Browser("").Get("management/SettlementFee.aspx");
+            var signedOut = new Browser("");
+            var expired = signedOut.Get("management/SettlementFee.aspx");
             Assert.True(expired.Status == HttpStatusCode.OK && expired.Has("SignOff();"), expired.Html);
+            Assert.Equal(HttpStatusCode.OK, signedOut.PostBack(expired, "ServiceTaxGrid", "CB:").Status);
+            Assert.Equal(HttpStatusCode.OK, signedOut.PostBack(expired, "cmbExport", "", new Dictionary<string, string> { ["cmbExport"] = "4" }).Status);
         }
         finally { Db.Exec("delete from config_settlementfee where settlementfee_rate in (0.0555, 0.0444, 0.0333)"); }
     }

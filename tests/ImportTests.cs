@@ -221,6 +221,8 @@ public class ImportTests
         Assert.Equal("2", count("2026-11-20"));
 
         var asked = Upload(b, yes, "BtnSave", Csv("OFDSelectFile", "stt" + Run + ".csv", stt1));
+        // an import that fails while the question is open removes the waiting file, so the question goes too
+        Assert.Matches("id=\"trYesNo\" style=\"display:\\s*none", Upload(b, asked, "BtnSave", Csv("OFDSelectFile", "stt" + Run + ".csv", "10,32/11/2026,M1\n")).Html);
         var no = b.Click(asked, "btnNo", "No");
         Assert.DoesNotContain("Already Exists", no.Html);
         Assert.True(Gone("stt" + Run + ".csv"));

@@ -12,11 +12,8 @@ public partial class management_SettlementFee : System.Web.UI.Page, System.Web.S
     DBEngine oDBEngine = new DBEngine(String.Empty);
     protected void Page_PreInit(object sender, EventArgs e)
     {
-        if (!IsPostBack)
-        {
-            string myURL = System.Web.HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(myURL);
-        }
+        string myURL = System.Web.HttpContext.Current.Request.Url.ToString();
+        oDBEngine.Call_CheckPageaccessebility(myURL);
     }
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -55,6 +52,7 @@ public partial class management_SettlementFee : System.Web.UI.Page, System.Web.S
     }
     protected void cmbExport_SelectedIndexChanged(object sender, EventArgs e)
     {
+        if (System.Web.HttpContext.Current.Session["userid"] == null) return;
         int Filter = int.Parse((cmbExport.SelectedItem.Value).ToString());
         switch (Filter)
         {
@@ -74,6 +72,7 @@ public partial class management_SettlementFee : System.Web.UI.Page, System.Web.S
     }
     protected void ServiceTaxGrid_CustomCallback(object sender, DevExpress.Web.ASPxGridView.ASPxGridViewCustomCallbackEventArgs e)
     {
+        if (System.Web.HttpContext.Current.Session["userid"] == null) return;
         ServiceTaxGrid.ClearSort();
         ServiceTaxGrid.DataBind();
     }

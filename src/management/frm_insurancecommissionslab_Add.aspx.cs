@@ -255,7 +255,7 @@ public partial class management_frm_insurancecommissionslab_Add : System.Web.UI.
                     int delStr = 0;
 
                     string[,] ResultVal1 = oDBEngine.GetFieldValue(" Master_InsCommissionSlab ", updateField + ",InsCommissionSlab_ID", " InsCommissionSlab_Code='" + slabCodeValue + "' and InsCommissionSlab_ID > " + slabId + " and InsCommissionSlab_Type='" + slabTypeValue + "' and InsCommissionSlab_MinPPT=" + SqlNumber(txtmint.Text) + " and InsCommissionSlab_MaxPPT=" + SqlNumber(txtmaxt.Text), 2);
-                    for (int i = 0; i < ResultVal1.Length / 2; i++)
+                    for (int i = 0; ResultVal1[0, 0] != "n" && i < ResultVal1.Length / 2; i++)
                     {
                         if (Convert.ToDecimal(txtmax.Text) >= Convert.ToDecimal(ResultVal1[i, 0].ToString()))
                         {
@@ -263,7 +263,7 @@ public partial class management_frm_insurancecommissionslab_Add : System.Web.UI.
                             delStr++;
                         }
                     }
-                    string[,] ResultID = oDBEngine.GetFieldValue(" Master_InsCommissionSlab ", " Top 1 InsCommissionSlab_ID ", " InsCommissionSlab_Code='" + slabCodeValue + "' and InsCommissionSlab_ID > " + slabId + "  and InsCommissionSlab_Type='" + slabTypeValue + "' ", 1, " InsCommissionSlab_MinPPT,InsCommissionSlab_MinAmount,InsCommissionSlab_MaxAmount ");
+                    string[,] ResultID = oDBEngine.GetFieldValue(" Master_InsCommissionSlab ", " Top 1 InsCommissionSlab_ID ", " InsCommissionSlab_Code='" + slabCodeValue + "' and InsCommissionSlab_ID > " + slabId + "  and InsCommissionSlab_Type='" + slabTypeValue + "' and InsCommissionSlab_MinPPT=" + SqlNumber(txtmint.Text) + " and InsCommissionSlab_MaxPPT=" + SqlNumber(txtmaxt.Text), 1, " InsCommissionSlab_MinPPT,InsCommissionSlab_MinAmount,InsCommissionSlab_MaxAmount ");
 
 
 
@@ -424,8 +424,8 @@ public partial class management_frm_insurancecommissionslab_Add : System.Web.UI.
             objCmd.Parameters.AddWithValue("@Mode", drpTranMode.SelectedItem.Value);
             objCmd.Parameters.AddWithValue("@SlabType", Session["SlabType"].ToString());
 
-            objCmd.Parameters.AddWithValue("@InsCommissionSlab_EffctiveFrom", txtFromDate.Value);
-            objCmd.Parameters.AddWithValue("@InsCommissionSlab_EffectiveTo", txtToDate.Value);
+            objCmd.Parameters.AddWithValue("@InsCommissionSlab_EffctiveFrom", txtFromDate.Value ?? DBNull.Value);
+            objCmd.Parameters.AddWithValue("@InsCommissionSlab_EffectiveTo", txtToDate.Value ?? DBNull.Value);
         
             objCmd.Parameters.Add(objsqlval);
 

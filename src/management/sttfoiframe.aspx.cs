@@ -272,6 +272,7 @@ public partial class management_sttfoiframe : System.Web.UI.Page
         {
             importstatus.Text = HttpUtility.HtmlEncode(ex.Message.ToString()) + "<br>";
             importstatus.Text = importstatus.Text + "Error importing. Please try again";
+            trYesNo.Style["display"] = "none";
             filedel();
 
         }
