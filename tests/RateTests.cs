@@ -32,6 +32,8 @@ public class RateTests
         string Add(string from, string to) => Db.Scalar($"insert into {table} ({p}_datefrom, {p}_dateto, {p}_createuser, {cols}) values ('{from}', {to}, 1, {string.Format(values, ccy)}) returning {p}_id").ToString();
         var closed = Add("2026-11-01", "'2026-11-30'");
         var open = Add("2026-12-01", "null");
+        var later = Add("2099-01-02", "null");
+        var next = Add("2099-01-01", "null");
         try
         {
             var b = new Browser();
@@ -57,6 +59,10 @@ public class RateTests
             var refused = b.PostBack(list, grid, DeleteArg(list, closed));
             Assert.Contains("Record is not allow to Delete as there is Rate Till Date exists.", refused.Html);
             Assert.Equal(1L, Db.Scalar($"select count(*) from {table} where {p}_id = {closed}"));
+            // a row another user removed since the list was shown: no other row is deleted in its place
+            Db.Exec($"delete from {table} where {p}_id = {later}");
+            Assert.Equal(System.Net.HttpStatusCode.OK, b.PostBack(list, grid, DeleteArg(list, later)).Status);
+            Assert.Equal(1L, Db.Scalar($"select count(*) from {table} where {p}_id = {next}"));
             b.PostBack(list, grid, DeleteArg(list, open));
             Assert.Equal(0L, Db.Scalar($"select count(*) from {table} where {p}_id = {open}"));
         }
@@ -115,7 +121,7 @@ public class RateTests
             var id = Db.Scalar("select intdutyrates_id from trans_intdutyrates where intdutyrates_assetid = " + prod).ToString();
             Assert.Equal(2.5m, Db.Scalar($"select intdutyrates_rate from trans_intdutyrates where intdutyrates_id = {id} and intdutyrates_exchangefrom = {nse} and intdutyrates_exchangeto = {bse} and intdutyrates_createuser = 1"));
 
-            foreach (var bad in new[] { ("txtasset_hidden", ""), ("txtexchangeto_hidden", "No Record Found") })
+            foreach (var bad in new[] { ("txtasset_hidden", ""), ("txtexchangeto_hidden", "No Record Found"), ("txtRate", "") })
                 Assert.Contains("alert('Please Enter Valid Data.", b.Click(add, "btnYes", "Save", new Dictionary<string, string>(form) { [bad.Item1] = bad.Item2 }).Html);
 
             var edit = b.Get("management/DutyRates_Int.aspx?id=" + id);

@@ -75,8 +75,10 @@ public class TradeTests
         Assert.Equal(2000m, Db.Scalar($"select exchangetrades_unitpricequantity {mine} and exchangetrades_id = {id}"));
 
         // Session expired: the popup in edit mode signs off instead of failing on the missing values.
-        var expired = new Browser("").Get($"management/Frm_TradeEntryNSEpopup.aspx?type=Edit&id={id}&date=14-12-2026");
+        var gone = new Browser("");
+        var expired = gone.Get($"management/Frm_TradeEntryNSEpopup.aspx?type=Edit&id={id}&date=14-12-2026");
         Assert.True(expired.Status == HttpStatusCode.OK && expired.Has("SignOff()"));
+        Assert.True(gone.Click(edit, "btnUpdate", "Update").Has("SignOff()") && gone.Click(add, "btnshow", "Save", F("cmbSoldTo", "Exchange", "txtbuy", "Ann")).Has("SignOff()"));
     }
 
     [Fact]
@@ -99,10 +101,20 @@ public class TradeTests
         Assert.True(b.PostBack(page, Links(page, "lnkDelete")[1]).Has("Contract No. Already Generated"));
         Assert.Equal(1L, Db.Scalar($"select count(*) from trans_exchangetrades where exchangetrades_id = {second}"));
 
+        var gone = new Browser("");
+        Assert.True(gone.Get("management/TradeEntryNSE.aspx").Has("SignOff()") && gone.PostBack(page, Links(page, "lnkDelete")[0]).Has("SignOff()"));
+        // The date box changed without Show: nothing matches, so no success is reported.
+        Assert.False(b.PostBack(page, Links(page, "lnkDelete")[0], "", F("dtFor", "13-12-2026")).Has("Deleted Successfully"));
         var deleted = b.PostBack(page, Links(page, "lnkDelete")[0]);
         Assert.True(deleted.Has("Deleted Successfully"));
         Assert.Equal(0L, Db.Scalar($"select count(*) from trans_exchangetrades where exchangetrades_id = {first}"));
         Assert.Single(Links(deleted, "lnkDelete"));
+
+        // Two clients' trade with only one side processed: its delete takes both sides.
+        long other = Entered(A, "B", "1000", "1500.5");
+        Db.Exec($"update trans_exchangetrades set exchangetrades_counterpartyid = {second} + {other} - exchangetrades_id where exchangetrades_id in ({second}, {other}); update trans_customertrades set customertrades_contractnotenumber = null where customertrades_id = {cust}");
+        Assert.True(b.PostBack(deleted, Links(deleted, "lnkDelete")[0]).Has("Deleted Successfully"));
+        Assert.Equal(0L, Db.Scalar($"select count(*) from trans_exchangetrades where exchangetrades_id in ({second}, {other})"));
 
         Assert.Empty(Links(SignIn("1", Seg + 500000).Get("management/TradeEntryNSE.aspx"), "lnkDelete"));
     }
@@ -114,6 +126,8 @@ public class TradeTests
         Entered(null, "S", "5", "10", "Z" + Seg);
         var b = SignIn();
         var page = b.Get("management/Trade_Processingiframe.aspx");
+        var gone = new Browser("");
+        Assert.True(gone.Get("management/Trade_Processingiframe.aspx").Has("SignOff()") && gone.Click(page, "btngenerate", "Go").Has("SignOff()"));
         Assert.Equal("14-12-2026", page.Fields["dtfor"]);
         var done = b.Click(page, "btngenerate", "Go");
         Assert.True(done.Has("ALERTSTATUS(1,1)"));

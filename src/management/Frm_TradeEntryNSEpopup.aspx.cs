@@ -75,6 +75,7 @@ public partial class management_tradeentryNSEpopup : System.Web.UI.Page, System.
     #region Show Button
     protected void btnshow_Click(object sender, EventArgs e)
     {
+        if (HttpContext.Current.Session["userid"] == null) return;
         btnshow.Enabled = false;
         this.ViewState["yes"] = "NO";
         if (cmbBoughtfrom.SelectedItem.Text.ToString().Trim() == "Clients" && cmbSoldTo.SelectedItem.Text.ToString().Trim() == "Clients")
@@ -231,6 +232,7 @@ public partial class management_tradeentryNSEpopup : System.Web.UI.Page, System.
     #region Modify button click
     protected void btnUpdate_Click(object sender, EventArgs e)
     {
+        if (HttpContext.Current.Session["userid"] == null) return;
         fetchother();
         if (this.ViewState["BUYSELLTYPE"].ToString().Trim() != "4")
         {

@@ -33,6 +33,7 @@ public partial class management_tradeentryNSE : System.Web.UI.Page,System.Web.Se
         {
 
             Page.ClientScript.RegisterStartupScript(GetType(), "SighOff", "<script>SignOff();</script>");
+            return;
         }
 
         Page.ClientScript.RegisterStartupScript(GetType(), "pageload", "<script>Page_Load();</script>");
@@ -134,6 +135,7 @@ public partial class management_tradeentryNSE : System.Web.UI.Page,System.Web.Se
 
     protected void btn_Show_Click(object sender, EventArgs e)
     {
+        if (System.Web.HttpContext.Current.Session["userid"] == null) return;
         showdisplay();
     }
     void norecord()
@@ -166,13 +168,15 @@ public partial class management_tradeentryNSE : System.Web.UI.Page,System.Web.Se
     }
     protected void grdtradeentry_RowCommand(object sender, GridViewCommandEventArgs e)
     {
+        if (System.Web.HttpContext.Current.Session["userid"] == null) return;
 
         if (e.CommandName == "Delete")
         {
             string id = e.CommandArgument.ToString().Replace("'", "''");
             DataTable dt = new DataTable();
+            int deleted = 0;
 
-            dt = oDBEngine.GetDataTable("Trans_ExchangeTrades", "ExchangeTrades_CustTransactionID", "isnull(ExchangeTrades_TransactionType,'')='ENTRD' and (ExchangeTrades_ID='" + id + "' or ExchangeTrades_CounterPartyID='" + id + "') and ExchangeTrades_TradeDate='" + dtFor.Value + "' and ExchangeTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and ExchangeTrades_Segment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  ExchangeTrades_CompanyID='" + Session["LastCompany"].ToString() + "' and ExchangeTrades_CustTransactionID is not null", "ExchangeTrades_CustTransactionID");
+            dt = oDBEngine.GetDataTable("Trans_ExchangeTrades", "ExchangeTrades_CustTransactionID", "isnull(ExchangeTrades_TransactionType,'')='ENTRD' and (ExchangeTrades_ID='" + id + "' or ExchangeTrades_CounterPartyID='" + id + "') and ExchangeTrades_TradeDate='" + dtFor.Date.ToString("yyyyMMdd") + "' and ExchangeTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and ExchangeTrades_Segment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  ExchangeTrades_CompanyID='" + Session["LastCompany"].ToString() + "' and ExchangeTrades_CustTransactionID is not null", "ExchangeTrades_CustTransactionID");
             if (dt.Rows.Count > 0)
             {
                 for (int i = 0; i < dt.Rows.Count; i++)
@@ -190,7 +194,7 @@ public partial class management_tradeentryNSE : System.Web.UI.Page,System.Web.Se
 
                 }
                 string[,] value;
-                value = oDBEngine.GetFieldValue("Trans_CustomerTrades", "CustomerTrades_ContractNoteNumber", " ( (CustomerTrades_ID in(" + custid + ") and CustomerTrades_OriginalTransactionID is null) or ( CustomerTrades_OriginalTransactionID in(" + custid + ") and CustomerTrades_OriginalTransactionID is not null)) and CustomerTrades_TradeDate='" + dtFor.Value + "' and CustomerTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and CustomerTrades_ExchangeSegment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  CustomerTrades_CompanyID='" + Session["LastCompany"].ToString() + "' and CustomerTrades_ContractNoteNumber is not null", 1);
+                value = oDBEngine.GetFieldValue("Trans_CustomerTrades", "CustomerTrades_ContractNoteNumber", " ( (CustomerTrades_ID in(" + custid + ") and CustomerTrades_OriginalTransactionID is null) or ( CustomerTrades_OriginalTransactionID in(" + custid + ") and CustomerTrades_OriginalTransactionID is not null)) and CustomerTrades_TradeDate='" + dtFor.Date.ToString("yyyyMMdd") + "' and CustomerTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and CustomerTrades_ExchangeSegment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  CustomerTrades_CompanyID='" + Session["LastCompany"].ToString() + "' and CustomerTrades_ContractNoteNumber is not null", 1);
                 if (value[0, 0] != "n")
                 {
                     System.Web.UI.ScriptManager.RegisterStartupScript(this, this.GetType(), "contract no", "alert('Contract No. Already Generated');", true);
@@ -199,18 +203,19 @@ public partial class management_tradeentryNSE : System.Web.UI.Page,System.Web.Se
                 }
                 else
                 {
-                    oDBEngine.DeleteValue("Trans_CustomerTrades", "((CustomerTrades_ID in(" + custid + ")  and CustomerTrades_OriginalTransactionID is null) or  (CustomerTrades_OriginalTransactionID in(" + custid + ") and CustomerTrades_OriginalTransactionID is not null)) and CustomerTrades_TradeDate='" + dtFor.Value + "' and CustomerTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and CustomerTrades_ExchangeSegment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  CustomerTrades_CompanyID='" + Session["LastCompany"].ToString() + "'");
+                    oDBEngine.DeleteValue("Trans_CustomerTrades", "((CustomerTrades_ID in(" + custid + ")  and CustomerTrades_OriginalTransactionID is null) or  (CustomerTrades_OriginalTransactionID in(" + custid + ") and CustomerTrades_OriginalTransactionID is not null)) and CustomerTrades_TradeDate='" + dtFor.Date.ToString("yyyyMMdd") + "' and CustomerTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and CustomerTrades_ExchangeSegment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  CustomerTrades_CompanyID='" + Session["LastCompany"].ToString() + "'");
 
-                    oDBEngine.DeleteValue("Trans_ExchangeTrades", "(ExchangeTrades_ID='" + id + "' or ExchangeTrades_CounterPartyID='" + id + "') and isnull(ExchangeTrades_TransactionType,'')='ENTRD' and ExchangeTrades_CustTransactionID in(" + custid + ") and ExchangeTrades_TradeDate='" + dtFor.Value + "' and ExchangeTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and ExchangeTrades_Segment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  ExchangeTrades_CompanyID='" + Session["LastCompany"].ToString() + "'");
+                    deleted = oDBEngine.DeleteValue("Trans_ExchangeTrades", "(ExchangeTrades_ID='" + id + "' or ExchangeTrades_CounterPartyID='" + id + "') and isnull(ExchangeTrades_TransactionType,'')='ENTRD' and (ExchangeTrades_CustTransactionID in(" + custid + ") or ExchangeTrades_CustTransactionID is null) and ExchangeTrades_TradeDate='" + dtFor.Date.ToString("yyyyMMdd") + "' and ExchangeTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and ExchangeTrades_Segment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  ExchangeTrades_CompanyID='" + Session["LastCompany"].ToString() + "'");
                 }
 
             }
             else
             {
-                oDBEngine.DeleteValue("Trans_ExchangeTrades", "(ExchangeTrades_ID='" + id + "' or ExchangeTrades_CounterPartyID='" + id + "') and isnull(ExchangeTrades_TransactionType,'')='ENTRD' and ExchangeTrades_TradeDate='" + dtFor.Value + "' and ExchangeTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and ExchangeTrades_Segment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  ExchangeTrades_CompanyID='" + Session["LastCompany"].ToString() + "'");
+                deleted = oDBEngine.DeleteValue("Trans_ExchangeTrades", "(ExchangeTrades_ID='" + id + "' or ExchangeTrades_CounterPartyID='" + id + "') and isnull(ExchangeTrades_TransactionType,'')='ENTRD' and ExchangeTrades_TradeDate='" + dtFor.Date.ToString("yyyyMMdd") + "' and ExchangeTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and ExchangeTrades_Segment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  ExchangeTrades_CompanyID='" + Session["LastCompany"].ToString() + "'");
             }
 
-            System.Web.UI.ScriptManager.RegisterStartupScript(this, this.GetType(), "delete", "alert('Deleted Successfully');", true);
+            if (deleted > 0)
+                System.Web.UI.ScriptManager.RegisterStartupScript(this, this.GetType(), "delete", "alert('Deleted Successfully');", true);
             showdisplay();
         }
         if (e.CommandName == "Edit")
@@ -219,7 +224,7 @@ public partial class management_tradeentryNSE : System.Web.UI.Page,System.Web.Se
             string sqlId = id.Replace("'", "''");
             DataTable dtedit = new DataTable();
 
-            dtedit = oDBEngine.GetDataTable("Trans_ExchangeTrades", "ExchangeTrades_CustTransactionID", "isnull(ExchangeTrades_TransactionType,'')='ENTRD' and (ExchangeTrades_ID='" + sqlId + "' or ExchangeTrades_CounterPartyID='" + sqlId + "') and ExchangeTrades_TradeDate='" + dtFor.Value + "' and ExchangeTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and ExchangeTrades_Segment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  ExchangeTrades_CompanyID='" + Session["LastCompany"].ToString() + "' and ExchangeTrades_CustTransactionID is null", "ExchangeTrades_CustTransactionID");
+            dtedit = oDBEngine.GetDataTable("Trans_ExchangeTrades", "ExchangeTrades_CustTransactionID", "isnull(ExchangeTrades_TransactionType,'')='ENTRD' and (ExchangeTrades_ID='" + sqlId + "' or ExchangeTrades_CounterPartyID='" + sqlId + "') and ExchangeTrades_TradeDate='" + dtFor.Date.ToString("yyyyMMdd") + "' and ExchangeTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and ExchangeTrades_Segment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  ExchangeTrades_CompanyID='" + Session["LastCompany"].ToString() + "' and ExchangeTrades_CustTransactionID is null", "ExchangeTrades_CustTransactionID");
             if (dtedit.Rows.Count > 0)
             {
                 System.Web.UI.ScriptManager.RegisterStartupScript(this, this.GetType(), "OnAddButtonClickMOREINFO", "OnAddButtonClickMOREINFO('" + System.Web.HttpUtility.JavaScriptStringEncode(id) + "');", true);
@@ -242,6 +247,7 @@ public partial class management_tradeentryNSE : System.Web.UI.Page,System.Web.Se
     }
     protected void btnexcelopen_Click(object sender, EventArgs e)
     {
+        if (System.Web.HttpContext.Current.Session["userid"] == null) return;
         procedure();
         ds = (DataSet)this.ViewState["dataset"];
         if (ds.Tables[0].Rows.Count > 0)

@@ -40,12 +40,11 @@ public partial class management_Trade_Processingiframe : System.Web.UI.Page, Sys
 
     protected void Page_Load(object sender, EventArgs e)
     {
-        // A missing session only registers the client SignOff script; the rest of the page still
-        // runs.
+        // A missing session registers the client SignOff script and skips the rest of the load.
         if (HttpContext.Current.Session["userid"] == null)
         {
             this.Page.ClientScript.RegisterStartupScript(this.GetType(), "SighOff", "<script>SignOff();</script>");
-
+            return;
         }
         this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript", "<script language='javascript'>PageLoad();</script>");
         if (!IsPostBack)
@@ -200,6 +199,7 @@ public partial class management_Trade_Processingiframe : System.Web.UI.Page, Sys
 
     protected void btngenerate_Click(object sender, EventArgs e)
     {
+        if (HttpContext.Current.Session["userid"] == null) return;
         // Value "0" means a single date taken from dtfor; any other value means the range
         // dtfrom..dtto, processed one day at a time.
         if (ddldate.SelectedItem.Value == "0")
@@ -378,6 +378,7 @@ public partial class management_Trade_Processingiframe : System.Web.UI.Page, Sys
     }
     protected void btnhtmlcreate_Click(object sender, EventArgs e)
     {
+        if (HttpContext.Current.Session["userid"] == null) return;
         export();
     }
     private void export()

@@ -315,10 +315,20 @@ public class ASPxGridView : ASPxWebControl, INamingContainer, IPostBackEventHand
     public void ClearSort() { }
 
     // ---- deleting and editing (raise the events, then use the DataSourceID's view unless cancelled) ----
-    public void DeleteRow(int visibleIndex)
+    public void DeleteRow(int visibleIndex) => Delete(Keys(Rows[visibleIndex]), Values(Rows[visibleIndex]));
+    // The browser names the row by its place in the list it was shown; the keys of that list come back in $K,
+    // so a row another user removed meanwhile is deleted by its own key, and no other row takes its place.
+    void DeleteShown(int visibleIndex)
     {
-        var item = Rows[visibleIndex];
-        var e = new ASPxDataDeletingEventArgs { Keys = Keys(item), Values = Values(item) };
+        var shown = Page.Request.Form[UniqueID + "$K"]?.Split(',');
+        if (string.IsNullOrEmpty(KeyFieldName) || shown == null || visibleIndex >= shown.Length) { DeleteRow(visibleIndex); return; }
+        string key = Uri.UnescapeDataString(shown[visibleIndex]);
+        var item = Rows.FirstOrDefault(r => KeyText(r) == key);
+        Delete(item != null ? Keys(item) : new OrderedDictionary { [KeyFieldName] = key }, item != null ? Values(item) : new OrderedDictionary());
+    }
+    void Delete(OrderedDictionary keys, OrderedDictionary values)
+    {
+        var e = new ASPxDataDeletingEventArgs { Keys = keys, Values = values };
         RowDeleting?.Invoke(this, e);
         if (!e.Cancel && View is DataSourceView v && v.CanDelete) { v.Delete(e.Keys, e.Values, (n, ex) => false); items = rows = null; }
     }
@@ -399,7 +409,7 @@ public class ASPxGridView : ASPxWebControl, INamingContainer, IPostBackEventHand
         switch (verb)
         {
             case "CB": CustomCallback?.Invoke(this, new() { Parameters = a }); break;
-            case "DEL": DeleteRow(int.Parse(a)); break;
+            case "DEL": DeleteShown(int.Parse(a)); break;
             case "EDIT": StartEdit(int.Parse(a)); break;
             case "NEW": AddNewRow(); break;
             case "UPD": UpdateEdit(); break;
@@ -556,6 +566,7 @@ public class ASPxGridView : ASPxWebControl, INamingContainer, IPostBackEventHand
         AddJsProperties(w, "rows", Rows.Count);
         w.RenderBeginTag(HtmlTextWriterTag.Div);
         w.Write("<input type=\"hidden\" name=\"{0}$S\" value=\"{1}{2}{3}\" />", UniqueID, Settings.ShowFilterRow ? 1 : 0, isNew ? 1 : 0, Dx.Attr(editKey != null ? "1:" + editKey : "0"));
+        w.Write("<input type=\"hidden\" name=\"{0}$K\" value=\"{1}\" />", UniqueID, Dx.Attr(string.Join(",", Rows.Select(r => Uri.EscapeDataString(KeyText(r))))));
         RenderChildren(w);
         w.RenderEndTag();
         RenderClientObject(w, "grid", "conf:" + (SettingsBehavior.ConfirmDelete ? Dx.Str(SettingsText.ConfirmDelete ?? "Confirm Delete?") : "null"));
