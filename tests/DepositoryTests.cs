@@ -52,7 +52,13 @@ public class DepositoryTests
         Assert.Equal("", cleared.Fields["txtclient"]);
 
         shown = b.Post(cleared, Choose(ben, "S1"));
-        Assert.True(b.Click(shown, "btnsave", "Save", new Dictionary<string, string> { ["txt_totalNoOfInst"] = "" }).Has("alert('Please enter the number of instructions')"));
+        const string ask = "alert('Please enter the number of instructions and the dates')";
+        Assert.True(b.Click(shown, "btnsave", "Save", new Dictionary<string, string> { ["txt_totalNoOfInst"] = "" }).Has(ask));
+        Assert.True(b.Click(shown, "btnsave", "Save", new Dictionary<string, string> { ["txt_totalNoOfInst"] = "2", ["dtTransaction"] = "" }).Has(ask));
+        // A slip that Show refused, or typed after Show, is not saved.
+        const string again = "alert('Please press Show for the slip number entered')";
+        Assert.True(b.Click(b.Post(shown, Choose(ben, "S3")), "btnsave", "Save", new Dictionary<string, string> { ["txt_totalNoOfInst"] = "2" }).Has(again));
+        Assert.True(b.Click(shown, "btnsave", "Save", new Dictionary<string, string> { ["txt_totalNoOfInst"] = "2", ["txtSlip"] = "S3" }).Has(again));
         var saved = b.Click(shown, "btnsave", "Save", new Dictionary<string, string> { ["txt_totalNoOfInst"] = "2" });
         Assert.Equal(System.Net.HttpStatusCode.Found, saved.Status);
         Assert.True(saved.Has("slipsinwardregister.aspx"));
@@ -110,6 +116,12 @@ public class DepositoryTests
 
             var add = b.Get("management/OfflineClient_FirstHolder.aspx?id=ADD");
             Assert.True(add.Has("data-name=\"FirstHolder\"") && !add.Has("data-name=\"General\"") && !add.Has("data-name=\"Signature\""));
+
+            // Another client (KeyVal 2) with no file, in the same session: Save says so and leaves client 1's file alone.
+            b.Get("SignIn.axd?" + SignIn + "2");
+            var other = b.Get("management/OfflineClient_FirstHolder.aspx");
+            Assert.True(b.Click(other, "btnSave", "Save", new Dictionary<string, string> { ["FirstHolderName"] = "Ravi" }).Has("alert('The client details could not be saved')"));
+            Assert.DoesNotContain("Ravi", File.ReadAllText(file));
         }
         finally { File.WriteAllBytes(file, shipped); }
     }

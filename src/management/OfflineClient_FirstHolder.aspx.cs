@@ -160,7 +160,11 @@ public partial class management_OfflineClient_FirstHolder : System.Web.UI.Page
 
     private void AddDataToXMLFile_FirstHolder()
     {
-        if (NsdlOfflineAccountNew == null) return;
+        if (NsdlOfflineAccountNew == null)
+        {
+            ClientScript.RegisterStartupScript(GetType(), "SaveError", "<script>alert('The client details could not be saved');</script>");
+            return;
+        }
         // FIRST HOLDER
         NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_FirstHolderName"] = FirstHolderName.Text.Trim();
         NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_FirstHolderFatherHusbandName"] = FirstHolderFatherHusbandName.Text.Trim();
@@ -192,6 +196,7 @@ public partial class management_OfflineClient_FirstHolder : System.Web.UI.Page
     public void ValueAllocationFromXML(int ID)
     {
         OfflineClient_XMLPATH = OfflineClient_XMLPATH = "../Documents/NSDLOfflineClientXML/" + System.Web.HttpContext.Current.Session["userid"].ToString() + "offlineClientID" + ID.ToString() + ".xml";
+        Session["DataInserted"] = null;
 
         try
         {

@@ -93,7 +93,7 @@ public partial class management_OfflineClient_Signature : System.Web.UI.Page, Sy
     {
         string m_strFileName = Convert.ToString(Session["location"]);
         Session["location"] = null;
-        if (m_strFileName == "") return;
+        if (m_strFileName == "") { e.Cancel = true; return; }
         int accountId = int.Parse(HttpContext.Current.Session["KeyVal"].ToString());
         int createUser = int.Parse(HttpContext.Current.Session["userid"].ToString());
         string createDate = oDBEngine.GetDate().ToString();

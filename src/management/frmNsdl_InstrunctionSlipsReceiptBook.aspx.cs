@@ -420,6 +420,7 @@ public partial class management_frmNsdl_InstrunctionSlipsReceiptBook : System.We
                             else if (dt.Rows[0][0].ToString() == "0")
                             {
                                 bind();
+                                ViewState["slip"] = txtSlip.Text;
 
                                 pnlShowData.Visible = true;
                                 ClientScript.RegisterStartupScript(typeof(Page), "Today", "<script>PageLoad();</script>");
@@ -495,9 +496,14 @@ public partial class management_frmNsdl_InstrunctionSlipsReceiptBook : System.We
         if (lblclientname.Text != "")
         {
             int exec, instructions;
-            if (!int.TryParse(txt_totalNoOfInst.Text, out instructions))
+            if (!int.TryParse(txt_totalNoOfInst.Text, out instructions) || dtexec.Value == null || dtTransaction.Value == null || dtExecution.Value == null)
             {
-                ScriptManager.RegisterStartupScript(HttpContext.Current.Handler as Page, HttpContext.Current.GetType(), "di", "alert('Please enter the number of instructions');", true);
+                ScriptManager.RegisterStartupScript(HttpContext.Current.Handler as Page, HttpContext.Current.GetType(), "di", "alert('Please enter the number of instructions and the dates');", true);
+                return;
+            }
+            if (Convert.ToString(ViewState["slip"]) != txtSlip.Text)
+            {
+                ScriptManager.RegisterStartupScript(HttpContext.Current.Handler as Page, HttpContext.Current.GetType(), "di", "alert('Please press Show for the slip number entered');", true);
                 return;
             }
             SqlConnection con = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]);
