@@ -164,7 +164,7 @@ public partial class Management_DutyRates_Int : System.Web.UI.Page
 			IntDutyRates_ExchangeSegmentID", @"'" + dtDate.Date.ToString("yyyy-MM-dd") + "','" +
                             SqlText(txtasset_hidden.Text.Split('~')[0]) + "','" +
                             SqlText(exchangefrom) + "','" + SqlText(exchangeto) + "','" +
-                            SqlText(txtRate.Text) + "','" + oDBEngine.GetDate().ToString("yyyy-MM-dd HH:mm:ss") + "','" + SqlText(Convert.ToString(Session["UserId"])) + "','" +
+                            SqlText(txtRate.Text) + "','" + oDBEngine.GetDate().ToString("yyyyMMdd HH:mm:ss") + "','" + SqlText(Convert.ToString(Session["UserId"])) + "','" +
                             Convert.ToInt32(HttpContext.Current.Session["ExchangeSegmentID"]) + "'");
 
 
