@@ -31,6 +31,14 @@ public class GenericMethod
             writer.Write(content);
     }
 
+    /// <summary>The import procedures read comma-separated text, so only .csv and .txt files are taken
+    /// (fileName may also be the extension itself).</summary>
+    public static bool IsImportFile(string fileName)
+    {
+        string extension = Path.GetExtension(fileName).ToLower();
+        return extension == ".csv" || extension == ".txt";
+    }
+
     public DateTime GetDate()
     {
         return new DBEngine(null).GetDate();

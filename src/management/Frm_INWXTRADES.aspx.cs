@@ -61,7 +61,7 @@ public partial class management_Frm_INWXTRADES : System.Web.UI.Page, System.Web.
             string Extn = Path.GetExtension(OFDSelectFile.FileName);
             string FileName = Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string FileNamesql = Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-            if (Extn.ToLower() != ".csv" && Extn.ToLower() != ".txt")
+            if (!GenericMethod.IsImportFile(Extn))
             {
                 this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript14", "<script language='javascript'>alert('Only .csv or .txt files can be imported!');</script>");
                 return;

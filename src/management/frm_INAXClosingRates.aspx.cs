@@ -51,7 +51,7 @@ DBEngine oDBEngine = new DBEngine(string.Empty);
             string extension = System.IO.Path.GetExtension(OFDSelectFile.FileName);
             string FullFileName = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string name = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-            if (extension.ToLower() != ".csv" && extension.ToLower() != ".txt")
+            if (!GenericMethod.IsImportFile(extension))
             {
                 this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript14", "<script language='javascript'>alert('Only .csv or .txt files can be imported!');</script>");
                 return;

@@ -57,7 +57,7 @@ public partial class management_icexclosingRats_iframe : System.Web.UI.Page, Sys
         try
         {
             foreach (FileUpload upload in new FileUpload[] { MarketStatsSelectFile, OpenInterestSelectFile })
-                if (upload.FileContent.Length != 0 && System.IO.Path.GetExtension(upload.FileName).ToLower() != ".csv" && System.IO.Path.GetExtension(upload.FileName).ToLower() != ".txt")
+                if (upload.FileContent.Length != 0 && !GenericMethod.IsImportFile(upload.FileName))
                 {
                     this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Only .csv or .txt files can be imported!');</script>");
                     return;

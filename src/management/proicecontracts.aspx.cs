@@ -51,7 +51,7 @@ public partial class management_ICEXContracts_iframe : System.Web.UI.Page
                 TransctionDescription TransctionDescriptionobj = new TransctionDescription();
                 string FilePath = Path.GetFullPath(ICXSelectFile.PostedFile.FileName);
                 FileName = Path.GetFileName(ICXSelectFile.PostedFile.FileName);
-                if (Path.GetExtension(FileName).ToLower() != ".csv" && Path.GetExtension(FileName).ToLower() != ".txt")
+                if (!GenericMethod.IsImportFile(FileName))
                 {
                     Page.ClientScript.RegisterStartupScript(GetType(), "PageScript", "<script language='javascript'>alert('Only .csv or .txt files can be imported!');</script>");
                     return;

@@ -69,7 +69,7 @@ public partial class management_sttfoiframe : System.Web.UI.Page
 
             string FilePath = Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
             string FileName = Path.GetFileName(OFDSelectFile.PostedFile.FileName);
-            if (Path.GetExtension(FileName).ToLower() != ".csv" && Path.GetExtension(FileName).ToLower() != ".txt")
+            if (!GenericMethod.IsImportFile(FileName))
             {
                 importstatus.Text = "Only .csv or .txt files can be imported<br>";
                 return;
