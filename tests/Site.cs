@@ -157,6 +157,6 @@ public class Browser
     Page Send(string url, HttpRequestMessage req)
     {
         var res = http.SendAsync(req).Result;
-        return new Page(url, res.StatusCode, res.Content.ReadAsStringAsync().Result) { };
+        return new Page(url, res.StatusCode, res.Content.ReadAsStringAsync().Result);
     }
 }

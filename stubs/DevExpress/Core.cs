@@ -132,7 +132,7 @@ GetSelectedIndex:function(){return this.inp().selectedIndex-this.ph();},SetSelec
 GetItem:function(i){var o=this.inp().options[i+this.ph()];return i>=0&&o?{index:i,text:o.text,value:o.value}:null;},
 GetSelectedItem:function(){return this.GetItem(this.GetSelectedIndex());},GetItemCount:function(){return this.inp().options.length-this.ph();},
 GetValue:function(){var i=this.GetSelectedItem();return i?i.value:null;},GetText:function(){var i=this.GetSelectedItem();return i?i.text:'';},
-SetValue:function(v){var s=this.inp(),i;for(i=this.GetItemCount()-1;i>=0;i--)if(this.GetItem(i).value==v)break;this.SetSelectedIndex(i);},
+SetValue:function(v){var i;for(i=this.GetItemCount()-1;i>=0;i--)if(this.GetItem(i).value==v)break;this.SetSelectedIndex(i);},
 SetText:function(t){var i;for(i=this.GetItemCount()-1;i>=0;i--)if(this.GetItem(i).text==t)break;this.SetSelectedIndex(i);},
 AddItem:function(t,v){var s=this.inp();s.add(new Option(t,v==null?t:v));return this.GetItemCount()-1;},
 ClearItems:function(){var s=this.inp();s.options.length=this.ph();this.sync();},

@@ -117,7 +117,7 @@ public class ASPxDateEdit : ASPxEditBase
         set
         {
             if (value == null || value is DBNull || (value is string s && s.Trim().Length == 0)) ViewState["V"] = null;
-            else if (value is string t) ViewState["V"] = Parse(t) ?? (object)Convert.ToDateTime(t);
+            else if (value is string t) ViewState["V"] = Parse(t) ?? Convert.ToDateTime(t);
             else ViewState["V"] = Convert.ToDateTime(value);
         }
     }
@@ -178,7 +178,7 @@ public class ASPxComboBox : ASPxEditBase, IPostBackEventHandler
         };
     }
 
-        public ListEditItemCollection Items => items;
+    public ListEditItemCollection Items => items;
     [TypeConverter(typeof(TypeNameConverter))]
     public Type ValueType { get; set; }
     public string TextField { get; set; }

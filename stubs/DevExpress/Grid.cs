@@ -361,7 +361,7 @@ public class ASPxGridView : ASPxWebControl, INamingContainer, IPostBackEventHand
         {
             var s = Page.Request.Form[UniqueID + "$E" + i];
             if (Columns[i] is not GridViewDataColumn c || !c.Editable || s == null) continue;
-            object val = s.Length == 0 ? "" : s;
+            object val = s;
             if (c is GridViewDataDateColumn dd && s.Length > 0) val = ((ASPxDateEdit)dd.CreateEditor()).Parse(s) ?? val;
             if (c is GridViewDataComboBoxColumn cc) val = Dx.To(val, cc.PropertiesComboBox.ValueType);
             var pe = new ASPxParseValueEventArgs { FieldName = c.FieldName, Value = val };

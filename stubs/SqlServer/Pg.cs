@@ -126,7 +126,7 @@ sealed class Pg : IDisposable
             {
                 bool any = false;
                 do
-                    if (r.FieldCount > 0) { any = true; o.DoneTok(tok, TdsOut.More | TdsOut.Count, w0 == "select" ? 0xC1 : CurCmd(w0), Rows(r, o, TSql.Names(TSql.Text(st)))); }
+                    if (r.FieldCount > 0) { any = true; o.DoneTok(tok, TdsOut.More | TdsOut.Count, CurCmd(w0), Rows(r, o, TSql.Names(TSql.Text(st)))); }
                 while (r.NextResult());
                 if (!any) o.DoneTok(tok, TdsOut.More | (r.RecordsAffected >= 0 ? TdsOut.Count : 0), CurCmd(w0), r.RecordsAffected);
             }
@@ -210,10 +210,10 @@ sealed class Pg : IDisposable
         int pos = 0;
         foreach (var p in ps)
         {
-            string an = string.IsNullOrEmpty(p.Name) ? (pos < inArgs.Count ? inArgs[pos] : "") : "p_" + p.Name.TrimStart('@');
+            string argName = string.IsNullOrEmpty(p.Name) ? (pos < inArgs.Count ? inArgs[pos] : "") : "p_" + p.Name.TrimStart('@');
             pos++;
-            int k = Array.FindIndex(f.Args, x => x.Equals(an, StringComparison.OrdinalIgnoreCase));
-            if (k < 0) { Cache.Clear(); throw new Exception($"{p.Name ?? "argument " + pos} is not a parameter for procedure {name} (function {f.Name} has no {an})."); }
+            int k = Array.FindIndex(f.Args, x => x.Equals(argName, StringComparison.OrdinalIgnoreCase));
+            if (k < 0) { Cache.Clear(); throw new Exception($"{p.Name ?? "argument " + pos} is not a parameter for procedure {name} (function {f.Name} has no {argName})."); }
             if (p.Default || f.Modes[k] == 'o') continue;
             args.Add($"{Q(f.Args[k])} => ${args.Count + 1}");
             vals.Add(p.Value is "" ? Blank(f.Types[k]) : p.Value);

@@ -60,7 +60,7 @@ static class Program
 /// <summary>One client connection: packet framing, PRELOGIN, LOGIN7, and dispatch of requests.</summary>
 sealed class Session(TcpClient client)
 {
-    readonly NetworkStream s = client.GetStream();
+    readonly NetworkStream stream = client.GetStream();
     readonly Pg pg = new();
     int packetSize = 4096;
     byte packetId;
@@ -146,7 +146,7 @@ sealed class Session(TcpClient client)
     bool Fill(byte[] buf)
     {
         for (int at = 0, n; at < buf.Length; at += n)
-            if ((n = s.Read(buf, at, buf.Length - at)) <= 0) return false;
+            if ((n = stream.Read(buf, at, buf.Length - at)) <= 0) return false;
         return true;
     }
 
@@ -159,10 +159,10 @@ sealed class Session(TcpClient client)
         {
             var h = new byte[8];
             if (!Fill(h)) return (0, 0, null);
-            var pl = new byte[(h[2] << 8 | h[3]) - 8];
-            if (!Fill(pl)) return (0, 0, null);
+            var payload = new byte[(h[2] << 8 | h[3]) - 8];
+            if (!Fill(payload)) return (0, 0, null);
             if (first) { type = h[0]; status = h[1]; }
-            ms.Write(pl);
+            ms.Write(payload);
             if ((h[1] & 1) != 0) return (type, status, ms.ToArray());
         }
     }
@@ -174,8 +174,8 @@ sealed class Session(TcpClient client)
         {
             int n = Math.Min(max, data.Length - off);
             bool last = off + n >= data.Length;
-            s.Write(new byte[] { 0x04, (byte)(last ? 1 : 0), (byte)((n + 8) >> 8), (byte)(n + 8), 0, 0x33, ++packetId, 0 });
-            s.Write(data, off, n);
+            stream.Write(new byte[] { 0x04, (byte)(last ? 1 : 0), (byte)((n + 8) >> 8), (byte)(n + 8), 0, 0x33, ++packetId, 0 });
+            stream.Write(data, off, n);
             off += n;
         } while (off < data.Length);
     }

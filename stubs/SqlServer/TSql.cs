@@ -15,48 +15,48 @@ static class TSql
     /// N'..' loses its N, [x] and "x" become QId holding x.</summary>
     public static List<T> Lex(string s)
     {
-        var l = new List<T>();
+        var tokens = new List<T>();
         for (int i = 0; i < s.Length;)
         {
             char c = s[i], n = i + 1 < s.Length ? s[i + 1] : '\0';
             int j = i + 1;
-            if (char.IsWhiteSpace(c)) { while (j < s.Length && char.IsWhiteSpace(s[j])) j++; l.Add(new(K.Ws, s[i..j])); }
-            else if (c == '-' && n == '-') { j = s.IndexOf('\n', i); if (j < 0) j = s.Length; l.Add(new(K.Ws, " ")); }
-            else if (c == '/' && n == '*') { j = s.IndexOf("*/", i + 2, StringComparison.Ordinal); j = j < 0 ? s.Length : j + 2; l.Add(new(K.Ws, " ")); }
+            if (char.IsWhiteSpace(c)) { while (j < s.Length && char.IsWhiteSpace(s[j])) j++; tokens.Add(new(K.Ws, s[i..j])); }
+            else if (c == '-' && n == '-') { j = s.IndexOf('\n', i); if (j < 0) j = s.Length; tokens.Add(new(K.Ws, " ")); }
+            else if (c == '/' && n == '*') { j = s.IndexOf("*/", i + 2, StringComparison.Ordinal); j = j < 0 ? s.Length : j + 2; tokens.Add(new(K.Ws, " ")); }
             else if (c == '\'' || (c is 'N' or 'n' && n == '\''))
             {
                 if (c != '\'') i++;
                 j = i + 1;
                 while (j < s.Length && (s[j] != '\'' || (j + 1 < s.Length && s[j + 1] == '\''))) j += s[j] == '\'' ? 2 : 1;
                 j = Math.Min(j + 1, s.Length);
-                l.Add(new(K.Str, s[i..j]));
+                tokens.Add(new(K.Str, s[i..j]));
             }
             else if (c is '[' or '"')
             {
                 char close = c == '[' ? ']' : '"';
                 j = s.IndexOf(close, i + 1); if (j < 0) j = s.Length - 1;
-                l.Add(new(K.QId, s[(i + 1)..j])); j++;
+                tokens.Add(new(K.QId, s[(i + 1)..j])); j++;
             }
             else if (char.IsLetter(c) || c is '_' or '#')
             {
                 while (j < s.Length && (char.IsLetterOrDigit(s[j]) || s[j] is '_' or '$' or '#')) j++;
-                l.Add(new(K.Word, s[i..j]));
+                tokens.Add(new(K.Word, s[i..j]));
             }
             else if (c == '@')
             {
                 while (j < s.Length && (char.IsLetterOrDigit(s[j]) || s[j] is '_' or '@' or '#' or '$')) j++;
-                l.Add(new(K.Var, s[i..j]));
+                tokens.Add(new(K.Var, s[i..j]));
             }
             else if (char.IsDigit(c) || (c == '.' && char.IsDigit(n)))
             {
                 while (j < s.Length && (char.IsDigit(s[j]) || s[j] == '.' ||
                        (s[j] is 'e' or 'E' && j + 1 < s.Length && (char.IsDigit(s[j + 1]) || s[j + 1] is '-' or '+')))) j += s[j] is 'e' or 'E' ? 2 : 1;
-                l.Add(new(K.Num, s[i..j]));
+                tokens.Add(new(K.Num, s[i..j]));
             }
-            else l.Add(new(K.Punct, c.ToString()));
+            else tokens.Add(new(K.Punct, c.ToString()));
             i = j;
         }
-        return l;
+        return tokens;
     }
 
     /// <summary>Statements of a batch: split at top-level semicolons, empty ones dropped.</summary>
@@ -228,10 +228,9 @@ static class TSql
     /// <summary>Literal value of an EXEC argument (string, number, NULL), as text or null.</summary>
     public static string Literal(List<T> sig)
     {
-        var s = string.Concat(sig.Select(t => t.S));
         if (sig.Count == 1 && sig[0].K == K.Str) return sig[0].S[1..^1].Replace("''", "'");
         if (sig.Count == 1 && Lower(sig[0]) == "null") return null;
-        return s;
+        return string.Concat(sig.Select(t => t.S));
     }
 
     /// <summary>Restores the case of a column name that PostgreSQL folded to lower case, from the text that named it.</summary>

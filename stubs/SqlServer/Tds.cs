@@ -146,8 +146,8 @@ sealed class TdsIn
             case TypeInfo.TimeN: return new DateTime(Time(raw, t.Scale)).ToString("HH:mm:ss.ffffff", inv);
             case TypeInfo.DateTime2N: case TypeInfo.DtoN:
             {
-                int tl = raw.Length - (t.Type == TypeInfo.DtoN ? 5 : 3);
-                var d = Date3(raw, tl).AddTicks(Time(raw.AsSpan(0, tl).ToArray(), t.Scale));
+                int timeLen = raw.Length - (t.Type == TypeInfo.DtoN ? 5 : 3);
+                var d = Date3(raw, timeLen).AddTicks(Time(raw.AsSpan(0, timeLen).ToArray(), t.Scale));
                 if (t.Type == TypeInfo.DateTime2N) return d.ToString("yyyy-MM-dd HH:mm:ss.ffffff", inv);
                 int off = BitConverter.ToInt16(raw, raw.Length - 2);
                 return new DateTimeOffset(d.AddMinutes(off), TimeSpan.FromMinutes(off)).ToString("yyyy-MM-dd HH:mm:ss.ffffffzzz", inv);
@@ -260,7 +260,7 @@ sealed class TdsOut
         {
             case TypeInfo.IntN:
                 if (v == null) { U8(0); return; }
-                long x = v is bool bb ? (bb ? 1 : 0) : Convert.ToInt64(v is string s0 ? decimal.Parse(s0, inv) : v, inv);
+                long x = v is bool flag ? (flag ? 1 : 0) : Convert.ToInt64(v is string s0 ? decimal.Parse(s0, inv) : v, inv);
                 U8(t.MaxLen); for (int i = 0; i < t.MaxLen; i++) U8((int)(x >> (8 * i)));
                 return;
             case TypeInfo.BitN:
@@ -296,13 +296,13 @@ sealed class TdsOut
                 if (v == null) { U8(0); return; }
                 var dt = v is DateTime d0 ? (d0.Kind == DateTimeKind.Utc ? d0.ToLocalTime() : d0)
                     : v is DateOnly d1 ? d1.ToDateTime(TimeOnly.MinValue) : Convert.ToDateTime(v, inv);
-                var b0 = new DateTime(1900, 1, 1);
+                var baseDate = new DateTime(1900, 1, 1);
                 U8(t.MaxLen);
-                if (t.MaxLen == 4) { U16((dt.Date - b0).Days); U16((int)Math.Round(dt.TimeOfDay.TotalMinutes)); return; }
+                if (t.MaxLen == 4) { U16((dt.Date - baseDate).Days); U16((int)Math.Round(dt.TimeOfDay.TotalMinutes)); return; }
                 long ticks = (long)Math.Round(dt.TimeOfDay.Ticks * 3 / 100000.0);
-                int days = (dt.Date - b0).Days;
+                int days = (dt.Date - baseDate).Days;
                 if (ticks >= 300L * 86400) { ticks = 0; days++; }
-                I32(days); I32((int)(uint)ticks);
+                I32(days); I32((int)ticks);
                 return;
             }
             case TypeInfo.VarBin: case TypeInfo.Bin:
