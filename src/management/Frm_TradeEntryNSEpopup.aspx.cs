@@ -17,10 +17,6 @@ public partial class management_tradeentryNSEpopup : System.Web.UI.Page, System.
     DataSet ds = new DataSet();
     DataTable dtReport = new DataTable();
 
-    #region Constant Variable Inhitition
-    #endregion
-    #region Constant Variable Inhitition
-    #endregion
     #region PreInit Event
     protected void Page_PreInit(object sender, EventArgs e)
     {
@@ -166,7 +162,7 @@ public partial class management_tradeentryNSEpopup : System.Web.UI.Page, System.
                 cmd.Parameters.AddWithValue("@segment", Convert.ToInt32(Session["usersegid"].ToString()));
                 cmd.Parameters.AddWithValue("@Companyid", Session["LastCompany"].ToString());
                 cmd.Parameters.AddWithValue("@createuser", HttpContext.Current.Session["userid"]);
-                cmd.Parameters.AddWithValue("@finyear", Convert.ToString(Session["LastFinYear"].ToString()));
+                cmd.Parameters.AddWithValue("@finyear", Session["LastFinYear"].ToString());
                 cmd.Parameters.AddWithValue("@SETTNO", Session["LastSettNo"].ToString().Substring(0, 7));
                 cmd.Parameters.AddWithValue("@SETTTYPE", Session["LastSettNo"].ToString().Substring(7, 1));
                 cmd.Parameters.AddWithValue("@BUYCLIENT", txtbuy_hidden.Text.ToString());
@@ -192,10 +188,9 @@ public partial class management_tradeentryNSEpopup : System.Web.UI.Page, System.
     #region fetchrecord
     private void fetchrecord()
     {
-        System.Data.DataTable dtModify = new System.Data.DataTable();
         string tradeId = Request.QueryString["id"].ToString().Trim().Replace("'", "''");
 
-        dtModify = oDBEngine.GetDataTable("Trans_ExchangeTrades", "ExchangeTrades_OrderNumber,ExchangeTrades_TradeNumber,ExchangeTrades_UnitPriceQuantity,ExchangeTrades_UnitPrice,case when isnull(ExchangeTrades_SecurityStrikePrice,0)=0.0 then isnull(rtrim(ltrim(ExchangeTrades_SecuritySymbol)),'')+' '+isnull(rtrim(ltrim(ExchangeTrades_SecuritySeries)),rtrim(isnull(ExchangeTrades_SecurityCode,'')))+' '+convert(varchar(9),ExchangeTrades_SecurityExpiry,6) else isnull(rtrim(ltrim(ExchangeTrades_SecuritySymbol)),'')+' '+isnull(rtrim(ltrim(ExchangeTrades_SecuritySeries)),rtrim(isnull(ExchangeTrades_SecurityCode,'')))+' '+convert(varchar(9),ExchangeTrades_SecurityExpiry,6)+' '+cast(cast(round(ExchangeTrades_SecurityStrikePrice,2) as numeric(28,2)) as varchar) end as TickerSymbol,ExchangeTrades_ProductSeriesID,ExchangeTrades_TradeCategory,ExchangeTrades_Remarks", "isnull(ExchangeTrades_TransactionType,'')='ENTRD' and (ExchangeTrades_ID='" + tradeId + "' or ExchangeTrades_CounterPartyID='" + tradeId + "') and ExchangeTrades_TradeDate='" + dtFor.Date.ToString("yyyyMMdd") + "' and ExchangeTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and ExchangeTrades_Segment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  ExchangeTrades_CompanyID='" + Session["LastCompany"].ToString() + "' and ExchangeTrades_CustTransactionID is null", "ExchangeTrades_Id");
+        System.Data.DataTable dtModify = oDBEngine.GetDataTable("Trans_ExchangeTrades", "ExchangeTrades_OrderNumber,ExchangeTrades_TradeNumber,ExchangeTrades_UnitPriceQuantity,ExchangeTrades_UnitPrice,case when isnull(ExchangeTrades_SecurityStrikePrice,0)=0.0 then isnull(rtrim(ltrim(ExchangeTrades_SecuritySymbol)),'')+' '+isnull(rtrim(ltrim(ExchangeTrades_SecuritySeries)),rtrim(isnull(ExchangeTrades_SecurityCode,'')))+' '+convert(varchar(9),ExchangeTrades_SecurityExpiry,6) else isnull(rtrim(ltrim(ExchangeTrades_SecuritySymbol)),'')+' '+isnull(rtrim(ltrim(ExchangeTrades_SecuritySeries)),rtrim(isnull(ExchangeTrades_SecurityCode,'')))+' '+convert(varchar(9),ExchangeTrades_SecurityExpiry,6)+' '+cast(cast(round(ExchangeTrades_SecurityStrikePrice,2) as numeric(28,2)) as varchar) end as TickerSymbol,ExchangeTrades_ProductSeriesID,ExchangeTrades_TradeCategory,ExchangeTrades_Remarks", "isnull(ExchangeTrades_TransactionType,'')='ENTRD' and (ExchangeTrades_ID='" + tradeId + "' or ExchangeTrades_CounterPartyID='" + tradeId + "') and ExchangeTrades_TradeDate='" + dtFor.Date.ToString("yyyyMMdd") + "' and ExchangeTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and ExchangeTrades_Segment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  ExchangeTrades_CompanyID='" + Session["LastCompany"].ToString() + "' and ExchangeTrades_CustTransactionID is null", "ExchangeTrades_Id");
 
         if (dtModify.Rows.Count > 0)
         {
@@ -255,7 +250,7 @@ public partial class management_tradeentryNSEpopup : System.Web.UI.Page, System.
                 cmd.Parameters.AddWithValue("@date", dtFor.Value);
                 cmd.Parameters.AddWithValue("@segment", Convert.ToInt32(Session["usersegid"].ToString()));
                 cmd.Parameters.AddWithValue("@Companyid", Session["LastCompany"].ToString());
-                cmd.Parameters.AddWithValue("@finyear", Convert.ToString(Session["LastFinYear"].ToString()));
+                cmd.Parameters.AddWithValue("@finyear", Session["LastFinYear"].ToString());
                 cmd.Parameters.AddWithValue("@SETTNO", Session["LastSettNo"].ToString().Substring(0, 7));
                 cmd.Parameters.AddWithValue("@SETTTYPE", Session["LastSettNo"].ToString().Substring(7, 1));
                 cmd.Parameters.AddWithValue("@SCRIP", txtInstrument_hidden.Text.ToString());

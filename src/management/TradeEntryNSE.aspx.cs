@@ -57,17 +57,14 @@ public partial class management_tradeentryNSE : System.Web.UI.Page,System.Web.Se
 
         if (start[0, 0] != "n")
         {
-            string data = start[0, 0].ToString();
-            string[] dt;
-            dt = data.Split(',');
-            dtFor.MinDate = Convert.ToDateTime(dt[0]);
-            dtFor.MaxDate = Convert.ToDateTime(dt[1]);
-            dtFor.EditFormatString = oconverter.GetDateFormat("Date");
+            string[] dates = start[0, 0].Split(',');
+            dtFor.MinDate = Convert.ToDateTime(dates[0]);
+            dtFor.MaxDate = Convert.ToDateTime(dates[1]);
 
 
             if (System.Web.HttpContext.Current.Session["ExchangeSegmentID"].ToString() == "1" || System.Web.HttpContext.Current.Session["ExchangeSegmentID"].ToString() == "4")
             {
-                dtFor.Value = Convert.ToDateTime(dt[0]);
+                dtFor.Value = Convert.ToDateTime(dates[0]);
             }
             else
             {
@@ -173,10 +170,9 @@ public partial class management_tradeentryNSE : System.Web.UI.Page,System.Web.Se
         if (e.CommandName == "Delete")
         {
             string id = e.CommandArgument.ToString().Replace("'", "''");
-            DataTable dt = new DataTable();
             int deleted = 0;
 
-            dt = oDBEngine.GetDataTable("Trans_ExchangeTrades", "ExchangeTrades_CustTransactionID", "isnull(ExchangeTrades_TransactionType,'')='ENTRD' and (ExchangeTrades_ID='" + id + "' or ExchangeTrades_CounterPartyID='" + id + "') and ExchangeTrades_TradeDate='" + dtFor.Date.ToString("yyyyMMdd") + "' and ExchangeTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and ExchangeTrades_Segment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  ExchangeTrades_CompanyID='" + Session["LastCompany"].ToString() + "' and ExchangeTrades_CustTransactionID is not null", "ExchangeTrades_CustTransactionID");
+            DataTable dt = oDBEngine.GetDataTable("Trans_ExchangeTrades", "ExchangeTrades_CustTransactionID", "isnull(ExchangeTrades_TransactionType,'')='ENTRD' and (ExchangeTrades_ID='" + id + "' or ExchangeTrades_CounterPartyID='" + id + "') and ExchangeTrades_TradeDate='" + dtFor.Date.ToString("yyyyMMdd") + "' and ExchangeTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and ExchangeTrades_Segment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  ExchangeTrades_CompanyID='" + Session["LastCompany"].ToString() + "' and ExchangeTrades_CustTransactionID is not null", "ExchangeTrades_CustTransactionID");
             if (dt.Rows.Count > 0)
             {
                 for (int i = 0; i < dt.Rows.Count; i++)
@@ -222,9 +218,8 @@ public partial class management_tradeentryNSE : System.Web.UI.Page,System.Web.Se
         {
             string id = e.CommandArgument.ToString();
             string sqlId = id.Replace("'", "''");
-            DataTable dtedit = new DataTable();
 
-            dtedit = oDBEngine.GetDataTable("Trans_ExchangeTrades", "ExchangeTrades_CustTransactionID", "isnull(ExchangeTrades_TransactionType,'')='ENTRD' and (ExchangeTrades_ID='" + sqlId + "' or ExchangeTrades_CounterPartyID='" + sqlId + "') and ExchangeTrades_TradeDate='" + dtFor.Date.ToString("yyyyMMdd") + "' and ExchangeTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and ExchangeTrades_Segment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  ExchangeTrades_CompanyID='" + Session["LastCompany"].ToString() + "' and ExchangeTrades_CustTransactionID is null", "ExchangeTrades_CustTransactionID");
+            DataTable dtedit = oDBEngine.GetDataTable("Trans_ExchangeTrades", "ExchangeTrades_CustTransactionID", "isnull(ExchangeTrades_TransactionType,'')='ENTRD' and (ExchangeTrades_ID='" + sqlId + "' or ExchangeTrades_CounterPartyID='" + sqlId + "') and ExchangeTrades_TradeDate='" + dtFor.Date.ToString("yyyyMMdd") + "' and ExchangeTrades_BranchID in(" + Session["userbranchHierarchy"] + ") and ExchangeTrades_Segment='" + Convert.ToInt32(Session["usersegid"].ToString()) + "' and  ExchangeTrades_CompanyID='" + Session["LastCompany"].ToString() + "' and ExchangeTrades_CustTransactionID is null", "ExchangeTrades_CustTransactionID");
             if (dtedit.Rows.Count > 0)
             {
                 System.Web.UI.ScriptManager.RegisterStartupScript(this, this.GetType(), "OnAddButtonClickMOREINFO", "OnAddButtonClickMOREINFO('" + System.Web.HttpUtility.JavaScriptStringEncode(id) + "');", true);

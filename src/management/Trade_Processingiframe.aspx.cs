@@ -89,17 +89,15 @@ public partial class management_Trade_Processingiframe : System.Web.UI.Page, Sys
     string data;
     void System.Web.UI.ICallbackEventHandler.RaiseCallbackEvent(string eventArgument)
     {
-        String eventArgument1 = (String)eventArgument.ToString();
-        String s = eventArgument1;
         string[] result;
         string data, Hdata;
         string[] Splitdata;
         int cnt;
-        String[] aa, bb, cc;
+        String[] clientCodeParts, clientParts, itemParts;
         // The argument has the form "Type~item;x,item;y". For "Clients" only the part before the
         // first '-' of each item is kept and quoted, so "Clients~C01-Ann;5,C02-Bob;7" returns
         // "Clients~'C01','C02'". For "ScripsExchange" the part before ';' is kept unquoted.
-        result = s.Split('~');
+        result = eventArgument.Split('~');
         data = "";
         Hdata = "";
         Splitdata = (result[1]).Split(',');
@@ -109,34 +107,34 @@ public partial class management_Trade_Processingiframe : System.Web.UI.Page, Sys
 
             if (result[0] != "Clients")
             {
-                cc = (Splitdata[cnt]).Split(';');
+                itemParts = (Splitdata[cnt]).Split(';');
                 if (data == "")
                 {
-                    data = cc[0];
-                    Hdata = cc[0] + ";" + cc[1];
+                    data = itemParts[0];
+                    Hdata = itemParts[0] + ";" + itemParts[1];
                 }
 
                 else
                 {
-                    data = data + "," + cc[0];
-                    Hdata = Hdata + "," + cc[0] + ";" + cc[1];
+                    data = data + "," + itemParts[0];
+                    Hdata = Hdata + "," + itemParts[0] + ";" + itemParts[1];
                 }
             }
             else
             {
-                bb = (Splitdata[cnt]).Split(';');
-                aa = (bb[0]).Split('-');
+                clientParts = (Splitdata[cnt]).Split(';');
+                clientCodeParts = (clientParts[0]).Split('-');
 
                 if (data == "")
                 {
-                    data = "'" + aa[0] + "'";
-                    Hdata = "'" + aa[0] + "';" + bb[1];
+                    data = "'" + clientCodeParts[0] + "'";
+                    Hdata = "'" + clientCodeParts[0] + "';" + clientParts[1];
 
                 }
                 else
                 {
-                    data = data + ",'" + aa[0] + "'";
-                    Hdata = Hdata + ",'" + aa[0] + "';" + bb[1];
+                    data = data + ",'" + clientCodeParts[0] + "'";
+                    Hdata = Hdata + ",'" + clientCodeParts[0] + "';" + clientParts[1];
                 }
 
             }
@@ -167,8 +165,6 @@ public partial class management_Trade_Processingiframe : System.Web.UI.Page, Sys
         dtto.Value = Convert.ToDateTime(oDBEngine.GetDate().ToShortDateString());
         dtfor.Value = Convert.ToDateTime(oDBEngine.GetDate().ToShortDateString());
 
-        dtfor.EditFormatString = oconverter.GetDateFormat("Date");
-
         // Only segments 1, 4, 15 and 19 take the single-date default from the settlement's start
         // date; every other segment keeps the server date.
         if (HttpContext.Current.Session["ExchangeSegmentID"].ToString() == "1" || HttpContext.Current.Session["ExchangeSegmentID"].ToString() == "4" || HttpContext.Current.Session["ExchangeSegmentID"].ToString() == "15" || HttpContext.Current.Session["ExchangeSegmentID"].ToString() == "19")
@@ -179,9 +175,8 @@ public partial class management_Trade_Processingiframe : System.Web.UI.Page, Sys
             // above.
             if (enddate[0, 0] != "n")
             {
-                string dt = enddate[0, 0].ToString();
                 // The row is "start,payin,end", so the first part is the settlement start date.
-                string[] date = dt.Split(',');
+                string[] date = enddate[0, 0].Split(',');
                 dtfor.Value = Convert.ToDateTime(date[0]);
 
             }
@@ -222,16 +217,16 @@ public partial class management_Trade_Processingiframe : System.Web.UI.Page, Sys
             TimeSpan t = todate.Subtract(fromdate);
             // The range includes both ends, so 1st to 3rd gives TotalDays 2 and runs for i = 0, 1
             // and 2. If todate is before fromdate the count is negative and nothing runs.
-            int aa = Convert.ToInt32(t.TotalDays);
+            int days = Convert.ToInt32(t.TotalDays);
             string d = dtfrom.Value.ToString();
             Session["datasetall"] = null;
 
-            for (int i = 0; i <= aa; i++)
+            for (int i = 0; i <= days; i++)
             {
 
                 // Processs and Delcontract read the date from dtfrom, so it is overwritten with
                 // each day; after the loop it holds the last day of the range.
-                dtfrom.Value = Convert.ToDateTime(fromdate.AddDays(i)).ToShortDateString();
+                dtfrom.Value = fromdate.AddDays(i).ToShortDateString();
                 if (ddlaction.SelectedItem.Value.ToString().Trim() == "0")
                 {
                     Processs();
@@ -360,7 +355,7 @@ public partial class management_Trade_Processingiframe : System.Web.UI.Page, Sys
                         }
                         else
                         {
-                            SetMessage(ds.Tables[0].Rows[0]["STATUS"].ToString().Trim(), Convert.ToString("0002"), dtfrom.Value.ToString());
+                            SetMessage(ds.Tables[0].Rows[0]["STATUS"].ToString().Trim(), "0002", dtfrom.Value.ToString());
                         }
                     }
                     else
@@ -386,7 +381,7 @@ public partial class management_Trade_Processingiframe : System.Web.UI.Page, Sys
         // In single-date mode this is the missing list from the last run. In range mode it is the
         // list built up in Session by AddInTable.
         ds = (DataSet)this.ViewState["dataset"];
-        DataTable dttemp = new DataTable();
+        DataTable dttemp;
         if (ddldate.SelectedItem.Value == "0")
         {
             dttemp = ds.Tables[1];
@@ -484,8 +479,7 @@ public partial class management_Trade_Processingiframe : System.Web.UI.Page, Sys
         // The fields are written in the column order set up in Page_Load: Message, Date, Status,
         // Status1, Missing_UCC_Clients.
         vdate = Convert.ToDateTime(vdate).ToString("dd/MM/yyyy");
-        DataTable dt = new DataTable();
-        dt = (DataTable)ViewState["Message"];
+        DataTable dt = (DataTable)ViewState["Message"];
 
         if (obj == "0")
         {
@@ -672,8 +666,7 @@ public partial class management_Trade_Processingiframe : System.Web.UI.Page, Sys
     {
 
 
-        DataSet dsvt = (DataSet)ViewState["dataset"];
-        DataTable dsmsg = new DataTable();
+        DataTable dsmsg;
         if (Session["datasetall"] == null)
         {
             dsmsg = ((DataSet)ViewState["dataset"]).Tables[1].Copy();
@@ -742,8 +735,7 @@ public partial class management_Trade_Processingiframe : System.Web.UI.Page, Sys
 
         // The export works on a copy without the Status columns; the original is then emptied in
         // ViewState so that messages do not carry over into the next run.
-        DataTable dtmsg = new DataTable();
-        dtmsg = (DataTable)ViewState["Message"];
+        DataTable dtmsg = (DataTable)ViewState["Message"];
         DataTable dtexport = dtmsg.Copy();
         dtexport.Columns.Remove("Status");
         dtexport.Columns.Remove("Status1");

@@ -69,9 +69,8 @@ public partial class management_expirytradegenerationFo  : System.Web.UI.Page, S
     /// </summary>
     void System.Web.UI.ICallbackEventHandler.RaiseCallbackEvent(string eventArgument)
     {
-        string strArg = eventArgument.ToString();
         // Everything before the first '~' is ignored, and a missing '~' throws on totalValue[1].
-        string[] totalValue = strArg.Split('~');
+        string[] totalValue = eventArgument.Split('~');
         string[] individualValue = totalValue[1].Split(',');
         string cvalues = "";
         string listboxval="";
@@ -299,7 +298,6 @@ public partial class management_expirytradegenerationFo  : System.Web.UI.Page, S
         ds = (DataSet)ViewState["dataset"];
 
         DataTable dt = new DataTable();
-        dt.Clear();
         dt.Columns.Add("Client Name", System.Type.GetType("System.String"));
         dt.Columns.Add("UCC", System.Type.GetType("System.String"));
         dt.Columns.Add("Open Buy Qty", System.Type.GetType("System.String"));
@@ -307,10 +305,9 @@ public partial class management_expirytradegenerationFo  : System.Web.UI.Page, S
         dt.Columns.Add("EXC Qty", System.Type.GetType("System.String"));
         dt.Columns.Add("ASN Qty", System.Type.GetType("System.String"));
         DataView dv = new DataView(ds.Tables[1]);
-        DataTable Script = new DataTable();
         // Distinct PRODUCTID/SCRIPNAME pairs become the scrip groups of the report, one section
         // each.
-        Script = dv.ToTable(true, "PRODUCTID", "SCRIPNAME");
+        DataTable Script = dv.ToTable(true, "PRODUCTID", "SCRIPNAME");
         // When there are no positions, cmbscrip keeps whatever items it already had.
         if (Script.Rows.Count > 0)
         {
@@ -328,12 +325,10 @@ public partial class management_expirytradegenerationFo  : System.Web.UI.Page, S
             drnew["Client Name"] = "Scrip Name : " + cmbscrip.Items[i].Text.ToString().Trim();
             drnew["UCC"] = "Test";
             dt.Rows.Add(drnew);
-            DataView dv1 = new DataView();
-            dv1 = ds.Tables[1].DefaultView;
+            DataView dv1 = ds.Tables[1].DefaultView;
             // The product id is wrapped in single quotes inside a DataView filter expression.
             dv1.RowFilter = "PRODUCTID='" + cmbscrip.Items[i].Value + "'";
-            DataTable dt1 = new DataTable();
-            dt1 = dv1.ToTable();
+            DataTable dt1 = dv1.ToTable();
 
             for (int j = 0; j < dt1.Rows.Count; j++)
             {
