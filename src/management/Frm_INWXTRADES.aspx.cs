@@ -59,18 +59,17 @@ public partial class management_Frm_INWXTRADES : System.Web.UI.Page, System.Web.
         {
          
             string Extn = Path.GetExtension(OFDSelectFile.FileName);
-            string FileName = Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-            string FileNamesql = Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+            string FilePath = Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
+            string FileName = Path.GetFileName(OFDSelectFile.PostedFile.FileName);
             if (!GenericMethod.IsImportFile(Extn))
             {
                 this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript14", "<script language='javascript'>alert('Only .csv or .txt files can be imported!');</script>");
                 return;
             }
-            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileNamesql);
+            UploadPath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
             
             OFDSelectFile.PostedFile.SaveAs(UploadPath);
-            FileInfo myFile = new FileInfo(@UploadPath);
-            Pathwithname = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileNamesql);
+            Pathwithname = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
             FFIXCSV = new FileInfo(UploadPath);
             string[] procedureControlValue = new string[8];
             string procedureName = string.Empty;
@@ -131,7 +130,7 @@ public partial class management_Frm_INWXTRADES : System.Web.UI.Page, System.Web.
                     if (ComboChooseFile.SelectedItem.Value.ToString() == "0")/// normal tradeimport importfile
                     {
                         procedureName = "Import_Pelnelor_Trades";
-                        procedureControlValue[0] = "FilePath|" + GenericStoreProcedure.ParamDBType.VarcharMax.ToString() + "|" + "250" + "|" + Pathwithname.ToString().Trim() + "|" + GenericStoreProcedure.ParamType.Varchar;
+                        procedureControlValue[0] = "FilePath|" + GenericStoreProcedure.ParamDBType.VarcharMax.ToString() + "|" + "250" + "|" + Pathwithname.Trim() + "|" + GenericStoreProcedure.ParamType.Varchar;
                         procedureControlValue[1] = "ModifyUser|" + GenericStoreProcedure.ParamDBType.VarcharMax.ToString() + "|" + "50" + "|" + Session["userid"].ToString() + "|" + GenericStoreProcedure.ParamType.Varchar;
                         procedureControlValue[2] = "ExcSegmt|" + GenericStoreProcedure.ParamDBType.Int + "|" + "250" + "|" + HttpContext.Current.Session["usersegid"].ToString() + "|" + GenericStoreProcedure.ParamType.Varchar;
                         procedureControlValue[3] = "CompanyID|" + GenericStoreProcedure.ParamDBType.VarcharMax.ToString() + "|" + "15" + "|" + HttpContext.Current.Session["LastCompany"].ToString().Trim() + "|" + GenericStoreProcedure.ParamType.Varchar;
@@ -144,7 +143,7 @@ public partial class management_Frm_INWXTRADES : System.Web.UI.Page, System.Web.
                     {
                         procedureName = "Import_OpeningTrades_Pelnelor";
 
-                        procedureControlValue[0] = "FilePath" + "|" + GenericStoreProcedure.ParamDBType.VarcharMax.ToString() + "|" + "255" + "|" + Pathwithname.ToString().Trim() + "|" + GenericStoreProcedure.ParamType.Varchar;
+                        procedureControlValue[0] = "FilePath" + "|" + GenericStoreProcedure.ParamDBType.VarcharMax.ToString() + "|" + "255" + "|" + Pathwithname.Trim() + "|" + GenericStoreProcedure.ParamType.Varchar;
                         procedureControlValue[1] = "CompanyID" + "|" + GenericStoreProcedure.ParamDBType.VarcharMax.ToString() + "|" + "10" + "|" + HttpContext.Current.Session["LastCompany"].ToString().Trim() + "|" + GenericStoreProcedure.ParamType.Varchar;
                         procedureControlValue[2] = "SegmentID" + "|" + GenericStoreProcedure.ParamDBType.Int.ToString() + "|" + "250" + "|" + HttpContext.Current.Session["usersegid"].ToString() + "|" + GenericStoreProcedure.ParamType.Varchar;
                         procedureControlValue[3] = "ModifyUser" + "|" + GenericStoreProcedure.ParamDBType.Int.ToString() + "|" + "50" + "|" + Session["userid"].ToString() + "|" + GenericStoreProcedure.ParamType.Varchar;

@@ -26,8 +26,8 @@ DBEngine oDBEngine = new DBEngine(string.Empty);
 
         if (!IsPostBack)
         {
-            String path = HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(path);
+            String url = HttpContext.Current.Request.Url.ToString();
+            oDBEngine.Call_CheckPageaccessebility(url);
         }
     }
 
@@ -62,19 +62,16 @@ DBEngine oDBEngine = new DBEngine(string.Empty);
             FileInfo fi = new FileInfo(filePath);
 
             sqlCsvPath = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], name);
-            FileInfo fi2 = new FileInfo(filePath);
             string[] procParam = new string[3];
             File.Copy(filePath, sqlCsvPath, true);
             if (OFDSelectFile.HasFile)
             {
                 oDBEngine = new DBEngine(ConfigurationManager.AppSettings["DBConnectionDefault"]);
-                oGenericStoreProcedure = new GenericStoreProcedure();
-                oGenericMethod = new GenericMethod();
                 if (Session["userid"] != null)
                 {
                     procParam[0] = "Module|" + GenericStoreProcedure.ParamDBType.VARCHAR + "|100|" + "INAXClosingRates" + "|" +
                                         GenericStoreProcedure.ParamType.IN;
-                    procParam[1] = "FilePath|" + GenericStoreProcedure.ParamDBType.VARCHAR + "|250|" + sqlCsvPath.ToString().Trim() + "|" +
+                    procParam[1] = "FilePath|" + GenericStoreProcedure.ParamDBType.VARCHAR + "|250|" + sqlCsvPath.Trim() + "|" +
                                         GenericStoreProcedure.ParamType.IN;
                     procParam[2] = "ModifyUser|" + GenericStoreProcedure.ParamDBType.VARCHAR + "|50|" + Session["userid"].ToString() + "|" +
                                         GenericStoreProcedure.ParamType.IN;

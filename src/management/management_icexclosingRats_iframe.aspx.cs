@@ -74,15 +74,14 @@ public partial class management_icexclosingRats_iframe : System.Web.UI.Page, Sys
                 TransctionDescription TD = new TransctionDescription();
                 FilePath = System.IO.Path.GetFullPath(MarketStatsSelectFile.PostedFile.FileName);
                 FileName = System.IO.Path.GetFileName(FilePath);
-                this.hdfname.Value = FileName.ToString();
+                this.hdfname.Value = FileName;
                 string filepath = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
-                bool exists = isvalidate(FileName);
+                bool exists = AlreadyUploaded(FileName);
                 MarketStatsSelectFile.PostedFile.SaveAs(filepath);
                 if (exists) return;
 
                 FIICXCSV = new FileInfo(filepath);
                 path = System.IO.Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
-                FIICXCSV = new FileInfo(filepath);
 
                 File.Copy(filepath, path, true);
 
@@ -95,8 +94,8 @@ public partial class management_icexclosingRats_iframe : System.Web.UI.Page, Sys
                 InputType[2] = "I";
                 InputType[1] = "V";
                 InputValue[0] = "InsertMarketStats";
-                InputValue[2] = Session["userid"].ToString().ToString();
-                InputValue[1] = path.ToString().Trim();
+                InputValue[2] = Session["userid"].ToString();
+                InputValue[1] = path.Trim();
                 SQLProcedures.SelectProcedureArr("SP_INSUP_ClosingRates", InputName, InputType, InputValue);
                 this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");
                 if (File.Exists(filepath))
@@ -132,7 +131,6 @@ public partial class management_icexclosingRats_iframe : System.Web.UI.Page, Sys
 
                 FIICXCSV = new FileInfo(filepath);
                 path = System.IO.Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
-                FIICXCSV = new FileInfo(filepath);
 
                 File.Copy(filepath, path, true);
 
@@ -145,8 +143,8 @@ public partial class management_icexclosingRats_iframe : System.Web.UI.Page, Sys
                 InputType[2] = "I";
                 InputType[1] = "V";
                 InputValue[0] = "UpdateMarketStats";
-                InputValue[2] = Session["userid"].ToString().ToString();
-                InputValue[1] = path.ToString().Trim();
+                InputValue[2] = Session["userid"].ToString();
+                InputValue[1] = path.Trim();
                 SQLProcedures.SelectProcedureArr("SP_INSUP_ClosingRates", InputName, InputType, InputValue);
                 this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");
                 if (File.Exists(filepath))
@@ -168,7 +166,7 @@ public partial class management_icexclosingRats_iframe : System.Web.UI.Page, Sys
         }
      }
 
-    private bool isvalidate(string Filename)
+    private bool AlreadyUploaded(string Filename)
     {
 
         if (File.Exists(Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName)))
@@ -195,7 +193,6 @@ public partial class management_icexclosingRats_iframe : System.Web.UI.Page, Sys
 
 protected void btnYes_Click(object sender, EventArgs e)
     {
-        FileName = hdfname.Value.ToString();
         path = string.Empty;
         path1 = string.Empty;
         FileName = string.Empty;
@@ -204,12 +201,11 @@ protected void btnYes_Click(object sender, EventArgs e)
         cannotParse = string.Empty;
 
         TransctionDescription TD = new TransctionDescription();
-        FileName = System.IO.Path.GetFileName(hdfname.Value.ToString());
+        FileName = System.IO.Path.GetFileName(hdfname.Value);
         string filepath = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
 
         FIICXCSV = new FileInfo(filepath);
         path = System.IO.Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
-        FIICXCSV = new FileInfo(filepath);
 
         File.Copy(filepath, path, true);
 
@@ -222,8 +218,8 @@ protected void btnYes_Click(object sender, EventArgs e)
         InputType[2] = "I";
         InputType[1] = "V";
         InputValue[0] = "InsertMarketStats";
-        InputValue[2] = Session["userid"].ToString().ToString();
-        InputValue[1] = path.ToString().Trim();
+        InputValue[2] = Session["userid"].ToString();
+        InputValue[1] = path.Trim();
         SQLProcedures.SelectProcedureArr("SP_INSUP_ClosingRates", InputName, InputType, InputValue);
         trYesNo.Visible = false;
         this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");

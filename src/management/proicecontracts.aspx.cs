@@ -60,7 +60,6 @@ public partial class management_ICEXContracts_iframe : System.Web.UI.Page
                 ICXSelectFile.PostedFile.SaveAs(UploadPath);
                 FIICXCSV = new FileInfo(UploadPath);
                 path = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
-                FIICXCSV = new FileInfo(UploadPath);
                 File.Copy(UploadPath, path, true);
                 ClearArray();
                 DBEngine objEngine1 = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
@@ -72,7 +71,7 @@ public partial class management_ICEXContracts_iframe : System.Web.UI.Page
                 InputType[1] = "V";
                 InputValue[0] = "InsertICXCSV";
                 InputValue[2] = Session["userid"].ToString();
-                InputValue[1] = path.ToString().Trim();
+                InputValue[1] = path.Trim();
                 SQLProcedures.SelectProcedureArr("SP_INSUP_ICXContractsCSV", InputName, InputType, InputValue);
 
 

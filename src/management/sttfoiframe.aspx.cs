@@ -21,8 +21,8 @@ public partial class management_sttfoiframe : System.Web.UI.Page
 
         if (!IsPostBack)
         {
-            string path1 = HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(path1);
+            string url = HttpContext.Current.Request.Url.ToString();
+            oDBEngine.Call_CheckPageaccessebility(url);
          
 
         }
@@ -76,19 +76,18 @@ public partial class management_sttfoiframe : System.Web.UI.Page
             }
             ViewState["UploadPath"] = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
             OFDSelectFile.PostedFile.SaveAs((string)ViewState["UploadPath"]);
-            FileInfo FIICXCSV = new FileInfo((string)ViewState["UploadPath"]);
+            FileInfo uploadedFile = new FileInfo((string)ViewState["UploadPath"]);
             path = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
-            ViewState["path"] = path.ToString();
+            ViewState["path"] = path;
 
-            FIICXCSV = new FileInfo((string)ViewState["UploadPath"]);
             if (rdBtnmencodestt1.Checked)
             { //mencode stt
                 string sLine = "";
-                using (StreamReader readFile = new StreamReader(FIICXCSV.ToString()))
+                using (StreamReader readFile = new StreamReader(uploadedFile.ToString()))
                 {
                     while ((sLine = readFile.ReadLine()) != null)
                     {
-                        arr = sLine.ToString().Split(',');
+                        arr = sLine.Split(',');
                         if (arr[0] == "10")
                         {
                             sLine = sLine + ",,,,,,,,,,,,,";
@@ -136,9 +135,9 @@ public partial class management_sttfoiframe : System.Web.UI.Page
                     InputValue[2] = Session["userid"].ToString();
                     InputValue[3] = HttpContext.Current.Session["usersegid"].ToString().Trim();
                     InputValue[4] = HttpContext.Current.Session["LastCompany"].ToString().Trim();
-                    InputValue[5] = path.ToString().Trim();
+                    InputValue[5] = path.Trim();
                     Session["TmpDate"] = Convert.ToDateTime(arr[1]).ToString();
-                    DataTable dt = (DataTable)SQLProcedures.SelectProcedureArr("SP_INSUP_STTFOCSV", InputName, InputType, InputValue);
+                    DataTable dt = SQLProcedures.SelectProcedureArr("SP_INSUP_STTFOCSV", InputName, InputType, InputValue);
                     if (dt.Rows.Count > 0)
                     {
                         lblYesNo.Text = "";
@@ -165,7 +164,7 @@ public partial class management_sttfoiframe : System.Web.UI.Page
                         InputValue[2] = Session["userid"].ToString();
                         InputValue[3] = HttpContext.Current.Session["usersegid"].ToString().Trim();
                         InputValue[4] = HttpContext.Current.Session["LastCompany"].ToString().Trim();
-                        InputValue[5] = path.ToString().Trim();
+                        InputValue[5] = path.Trim();
                         SQLProcedures.SelectProcedureArr("SP_INSUP_STTFOCSV", InputName, InputType, InputValue);
                         importstatus.Text = "File " + HttpUtility.HtmlEncode(FileName) + "Successfully Uploaded<br>";
 
@@ -178,11 +177,11 @@ public partial class management_sttfoiframe : System.Web.UI.Page
             else
             { //mencode stt2
                 string aLine = "";
-                using (StreamReader readFile = new StreamReader(FIICXCSV.ToString()))
+                using (StreamReader readFile = new StreamReader(uploadedFile.ToString()))
                 {
                     while ((aLine = readFile.ReadLine()) != null)
                     {
-                        arr = aLine.ToString().Split(',');
+                        arr = aLine.Split(',');
                         if (arr[0] == "30")
                         {
                             aLine = aLine + ",,,,,,,,,,,,";
@@ -227,9 +226,9 @@ public partial class management_sttfoiframe : System.Web.UI.Page
                     InputValue[2] = Session["userid"].ToString();
                     InputValue[3] = HttpContext.Current.Session["usersegid"].ToString().Trim();
                     InputValue[4] = HttpContext.Current.Session["LastCompany"].ToString().Trim();
-                    InputValue[5] = path.ToString().Trim();
+                    InputValue[5] = path.Trim();
                     Session["TmpDate"] = Convert.ToDateTime(arr[1]).ToString();
-                    DataTable dt1 = (DataTable)SQLProcedures.SelectProcedureArr("SP_INSUP_STT2FOCSV", InputName, InputType, InputValue);
+                    DataTable dt1 = SQLProcedures.SelectProcedureArr("SP_INSUP_STT2FOCSV", InputName, InputType, InputValue);
                     if (dt1.Rows.Count > 0)
                     {
                         lblYesNo.Text = "";
@@ -256,7 +255,7 @@ public partial class management_sttfoiframe : System.Web.UI.Page
                         InputValue[2] = Session["userid"].ToString();
                         InputValue[3] = HttpContext.Current.Session["usersegid"].ToString().Trim();
                         InputValue[4] = HttpContext.Current.Session["LastCompany"].ToString().Trim();
-                        InputValue[5] = path.ToString().Trim();
+                        InputValue[5] = path.Trim();
                         SQLProcedures.SelectProcedureArr("SP_INSUP_STT2FOCSV", InputName, InputType, InputValue);
                         importstatus.Text = "File " + HttpUtility.HtmlEncode(FileName) + "Successfully Uploaded<br>";
 
@@ -270,7 +269,7 @@ public partial class management_sttfoiframe : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            importstatus.Text = HttpUtility.HtmlEncode(ex.Message.ToString()) + "<br>";
+            importstatus.Text = HttpUtility.HtmlEncode(ex.Message) + "<br>";
             importstatus.Text = importstatus.Text + "Error importing. Please try again";
             trYesNo.Style["display"] = "none";
             filedel();
