@@ -41,7 +41,7 @@ public partial class management_AccountSummary : System.Web.UI.Page
     }
     protected void OnSelectedIndexChanged_RadioButtonSelect(object sender, EventArgs e)
     {
-        if (RadioButtonSelect.SelectedItem.Value.ToString() == "S")
+        if (RadioButtonSelect.SelectedItem.Value == "S")
         {
             txtAccountName.Style["Display"] = "Inline";
         }
@@ -53,7 +53,7 @@ public partial class management_AccountSummary : System.Web.UI.Page
     protected void btnGo_Click(object sender, EventArgs e)
     {
         // Both choices redirect to the same page with the same id. Only name=S or name=A differs.
-        if (RadioButtonSelect.SelectedItem.Value.ToString() == "S")
+        if (RadioButtonSelect.SelectedItem.Value == "S")
         {
             Response.Redirect("frm_AccountSummary.aspx?id=" + txtAccountName_hidden.Value.ToString() + "&name=S");
         }

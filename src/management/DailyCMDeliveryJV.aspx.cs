@@ -37,42 +37,42 @@ public partial class management_DailyCMDeliveryJV : System.Web.UI.Page
     private void GenerateDeleteDailyCMDeliveryJV()
     {
         string[] FieldsKey = new string[8];
-        string[] FieldsValue = new string[8];
+        string[] FieldsType = new string[8];
         string[] FieldsVal = new string[8];
 
         FieldsKey[0] = "Company";
         FieldsVal[0] = Session["LastCompany"].ToString();
-        FieldsValue[0] = "V";
+        FieldsType[0] = "V";
 
         FieldsKey[1] = "SegmentID";
         FieldsVal[1] = Session["UserSegID"].ToString();
-        FieldsValue[1] = "I";
+        FieldsType[1] = "I";
 
         FieldsKey[2] = "DateFrom";
         FieldsVal[2] = DtFrom.Date.ToString();
-        FieldsValue[2] = "D";
+        FieldsType[2] = "D";
 
         FieldsKey[3] = "DateTo";
         FieldsVal[3] = DtTo.Date.ToString();
-        FieldsValue[3] = "D";
+        FieldsType[3] = "D";
 
         FieldsKey[4] = "FinYear";
         FieldsVal[4] = Session["LastFinYear"].ToString();
-        FieldsValue[4] = "V";
+        FieldsType[4] = "V";
 
         FieldsKey[5] = "User";
         FieldsVal[5] = Session["UserID"].ToString();
-        FieldsValue[5] = "I";
+        FieldsType[5] = "I";
 
         FieldsKey[6] = "GenrationType";
-        FieldsVal[6] = ForGenOrDel.SelectedItem.Value.ToString();
-        FieldsValue[6] = "C";
+        FieldsVal[6] = ForGenOrDel.SelectedItem.Value;
+        FieldsType[6] = "C";
 
         FieldsKey[7] = "MasterSegmentID";
         FieldsVal[7] = Session["ExchangeSegmentID"].ToString().Trim();
-        FieldsValue[7] = "V";       
+        FieldsType[7] = "V";       
 
-        DataSet dsInst = SQLProcedures.SelectProcedureArrDS("Process_DailyCMDeliveryJV", FieldsKey, FieldsValue, FieldsVal);
+        DataSet dsInst = SQLProcedures.SelectProcedureArrDS("Process_DailyCMDeliveryJV", FieldsKey, FieldsType, FieldsVal);
         if (dsInst != null)
         {
             if (dsInst.Tables.Count > 0)
@@ -85,8 +85,7 @@ public partial class management_DailyCMDeliveryJV : System.Web.UI.Page
 
     protected void GvDateDtl_CustomCallback(object sender, ASPxGridViewCustomCallbackEventArgs e)
     {
-        string Parameter = e.Parameters;
-        string[] arrPara = Parameter.Split('~');
+        string[] arrPara = e.Parameters.Split('~');
         if (arrPara[0] == "Show")
         {            
             GenerateDeleteDailyCMDeliveryJV();

@@ -26,8 +26,7 @@ public partial class management_GenerateCloseOutTradesCom : System.Web.UI.Page
     }
     private void SettlementCycle()
     {
-        DataTable dt = new DataTable();
-        dt = oDBEngine.GetDataTable("Master_ArbCycle", "convert(varchar(11),ArbCycle_StartDate,106)+' To '+convert(varchar(11),ArbCycle_EndDate,106) as TextFeild,ArbCycle_ID as ValueFeild", "ArbCycle_FinYear='" + Session["LastFinYear"].ToString().Trim().Replace("'", "''") + "'");
+        DataTable dt = oDBEngine.GetDataTable("Master_ArbCycle", "convert(varchar(11),ArbCycle_StartDate,106)+' To '+convert(varchar(11),ArbCycle_EndDate,106) as TextFeild,ArbCycle_ID as ValueFeild", "ArbCycle_FinYear='" + Session["LastFinYear"].ToString().Trim().Replace("'", "''") + "'");
         if (dt.Rows.Count > 0)
         {
             DdlCycle.DataSource = dt;

@@ -24,16 +24,16 @@ public partial class management_SettlementFee : System.Web.UI.Page, System.Web.S
             ServiceTaxGrid.Visible = false;
             return;
         }
-        DBEngine myObj = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
+        DBEngine dbEngine = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
 
-        string str = "0";
-        string[,] val = myObj.GetFieldValue(@"(select A.EXCH_INTERNALID AS exch_internalId ,isnull((TME.EXH_ShortName + '-' + A.EXCH_SEGMENTID),exch_membershipType) AS segment_name
+        string segmentId = "0";
+        string[,] segmentIds = dbEngine.GetFieldValue(@"(select A.EXCH_INTERNALID AS exch_internalId ,isnull((TME.EXH_ShortName + '-' + A.EXCH_SEGMENTID),exch_membershipType) AS segment_name
         from (SELECT TMCE.* FROM TBL_MASTER_COMPANYEXCHANGE AS TMCE WHERE  TMCE.EXCH_COMPID='" + Session["LastCompany"].ToString().Replace("'", "''") + @"' ) AS A
                  LEFT OUTER JOIN  
                  TBL_MASTER_EXCHANGE AS TME ON TME.EXH_CNTID=A.EXCH_EXCHID) as K",
                 "exch_internalId", " ltrim(rtrim(segment_name)) in(select ltrim(rtrim(seg_name)) from tbl_master_segment where seg_id='" + System.Web.HttpContext.Current.Session["userlastsegment"].ToString().Replace("'", "''") + "')", 1);
-        if (val[0, 0] != "n")
-            str = val[0, 0];
+        if (segmentIds[0, 0] != "n")
+            segmentId = segmentIds[0, 0];
 
         ServiceTaxDataSource.SelectCommand = @"SELECT b.*,c.ddd 
         FROM 
@@ -46,15 +46,15 @@ public partial class management_SettlementFee : System.Web.UI.Page, System.Web.S
                 (SELECT TMCE.exch_internalID,convert(varchar,TME.exh_shortName)+'_' +convert(varchar,TMCE.exch_segmentId) as 'ddd' 
 						FROM tbl_master_companyExchange AS TMCE 
                         LEFT OUTER JOIN 
-                            tbl_master_exchange AS TME ON TME.exh_cntId=TMCE.exch_exchId) AS C ON b.SettlementFee_SegmentID=c.exch_internalID where  SettlementFee_SegmentID=" + str;
+                            tbl_master_exchange AS TME ON TME.exh_cntId=TMCE.exch_exchId) AS C ON b.SettlementFee_SegmentID=c.exch_internalID where  SettlementFee_SegmentID=" + segmentId;
         ServiceTaxGrid.DataBind();
         Page.ClientScript.RegisterStartupScript(GetType(), "heightL", "<script>height();</script>");
     }
     protected void cmbExport_SelectedIndexChanged(object sender, EventArgs e)
     {
         if (System.Web.HttpContext.Current.Session["userid"] == null) return;
-        int Filter = int.Parse((cmbExport.SelectedItem.Value).ToString());
-        switch (Filter)
+        int exportFormat = int.Parse(cmbExport.SelectedItem.Value.ToString());
+        switch (exportFormat)
         {
             case 1:
                 exporter.WritePdfToResponse();

@@ -60,9 +60,7 @@ public partial class management_frm_insurancecommissionslab_Add : System.Web.UI.
     {
         if (Request.QueryString["id"].ToString().Trim() != "ADD")
         {
-            DataTable dtmastersettings = new DataTable();
-
-            dtmastersettings = oDBEngine.GetDataTable(" [Master_InsCommissionSlab] ",
+            DataTable dtmastersettings = oDBEngine.GetDataTable(" [Master_InsCommissionSlab] ",
               " [InsCommissionSlab_Code],[InsCommissionSlab_Type],[InsCommissionSlab_MinAmount],[InsCommissionSlab_MaxAmount],[InsCommissionSlab_MinPPT],[InsCommissionSlab_MaxPPT],[InsCommissionSlab_Rate],[InsCommissionSlab_FixedAmount],InsCommissionSlab_Notes,InsCommissionSlab_ORC "
               + ",(select insu_nameofCompany from tbl_master_insurername where insu_internalid=InsCommissionSlab_Company) as Company,"
               + "(select prds_description  from tbl_master_products where prds_internalid=InsCommissionSlab_Scheme)as PlanName"
@@ -250,7 +248,7 @@ public partial class management_frm_insurancecommissionslab_Add : System.Web.UI.
 
 
                 int Len = ResultVal.Length;
-                if (ResultVal[Convert.ToInt32(Len) - 1, 0] == getFrom)
+                if (ResultVal[Len - 1, 0] == getFrom)
                 {
                     int delStr = 0;
 
@@ -374,8 +372,8 @@ public partial class management_frm_insurancecommissionslab_Add : System.Web.UI.
         SqlCommand objCmd = new SqlCommand("InsuranceCommissionSlab_Insert", objConn);
 
         objCmd.CommandType = CommandType.StoredProcedure;
-        SqlParameter objsqlval = new SqlParameter("@ResultSlab", SqlDbType.Char, 1);
-        objsqlval.Direction = ParameterDirection.Output;
+        SqlParameter resultSlab = new SqlParameter("@ResultSlab", SqlDbType.Char, 1);
+        resultSlab.Direction = ParameterDirection.Output;
         try
         {
             objCmd.Parameters.AddWithValue("@InsCommissionSlab_Code", txtslabcode.Text.ToString());
@@ -427,7 +425,7 @@ public partial class management_frm_insurancecommissionslab_Add : System.Web.UI.
             objCmd.Parameters.AddWithValue("@InsCommissionSlab_EffctiveFrom", txtFromDate.Value ?? DBNull.Value);
             objCmd.Parameters.AddWithValue("@InsCommissionSlab_EffectiveTo", txtToDate.Value ?? DBNull.Value);
         
-            objCmd.Parameters.Add(objsqlval);
+            objCmd.Parameters.Add(resultSlab);
 
 
 
@@ -457,7 +455,7 @@ public partial class management_frm_insurancecommissionslab_Add : System.Web.UI.
             txtfixedamt.Text = "";
             txtORC.Text = "";
 
-            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript", "<script>MessageAlert('" + objsqlval.Value.ToString() + "','" + ddltype.SelectedItem.Value + "','" + SaveMode + "')</script>");
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript", "<script>MessageAlert('" + resultSlab.Value.ToString() + "','" + ddltype.SelectedItem.Value + "','" + SaveMode + "')</script>");
         }
 
         else
@@ -484,7 +482,7 @@ public partial class management_frm_insurancecommissionslab_Add : System.Web.UI.
                 txtScheme.Enabled = false;
                 drpTranMode.Enabled = false;
 
-                this.Page.ClientScript.RegisterStartupScript(this.GetType(), "1", "<script>MessageAlert('" + objsqlval.Value.ToString() + "','" + ddltype.SelectedItem.Value + "','" + SaveMode + "')</script>");
+                this.Page.ClientScript.RegisterStartupScript(this.GetType(), "1", "<script>MessageAlert('" + resultSlab.Value.ToString() + "','" + ddltype.SelectedItem.Value + "','" + SaveMode + "')</script>");
             }
             else
             {

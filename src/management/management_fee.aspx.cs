@@ -15,7 +15,7 @@ public partial class management_fee : System.Web.UI.Page, System.Web.SessionStat
     private string data;
 
     int ID;
-    string[,] r1;
+    string[,] groupNameAndCode;
     DataTable DT = new DataTable();
     DBEngine oDBEngine = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
     Converter oconverter = new Converter();
@@ -26,8 +26,8 @@ public partial class management_fee : System.Web.UI.Page, System.Web.SessionStat
     string modifydate;
     string group;
 
-    decimal taxrate;
-    decimal taxrate1;
+    decimal feeRate;
+    decimal optionRate;
     string segment;
 
     string reacc;
@@ -250,8 +250,8 @@ public partial class management_fee : System.Web.UI.Page, System.Web.SessionStat
                 // The group shows as name followed by code in brackets; for example, name "Equity"
                 // and code "E1" give "Equity[E1]". The hidden box keeps the bare code, and that
                 // code is what gets saved.
-                r1 = oDBEngine.GetFieldValue("Master_ChargeGroup", "(isnull(ChargeGroup_Name,''))+'[' + ChargeGroup_Code+']'as d", "ChargeGroup_Type='2'and ChargeGroup_Code='" + EscapeSqlLiteral(SUBCODE1[0, 10]) + "'", 1);
-                txtGroup.Text = r1[0, 0];
+                groupNameAndCode = oDBEngine.GetFieldValue("Master_ChargeGroup", "(isnull(ChargeGroup_Name,''))+'[' + ChargeGroup_Code+']'as d", "ChargeGroup_Type='2'and ChargeGroup_Code='" + EscapeSqlLiteral(SUBCODE1[0, 10]) + "'", 1);
+                txtGroup.Text = groupNameAndCode[0, 0];
                 txtGroup_hidden.Text = SUBCODE1[0, 10];
             }
         }
@@ -303,7 +303,7 @@ public partial class management_fee : System.Web.UI.Page, System.Web.SessionStat
             txtdate.Text = "";
 
             // A new record starts from today's date.
-            Dateedit.Value = Convert.ToDateTime(DateTime.Today);
+            Dateedit.Value = DateTime.Today;
 
 
             txtrate.Text = "";
@@ -380,20 +380,20 @@ public partial class management_fee : System.Web.UI.Page, System.Web.SessionStat
             // A blank rate is saved as 0. Text that is not a number makes Convert.ToDecimal throw.
             if (txtrate.Text == "")
             {
-                taxrate = 0;
+                feeRate = 0;
             }
             else
             {
-                taxrate = Convert.ToDecimal(txtrate.Text.ToString());
+                feeRate = Convert.ToDecimal(txtrate.Text);
             }
 
             if (txtrate1.Text == "")
             {
-                taxrate1 = 0;
+                optionRate = 0;
             }
             else
             {
-                taxrate1 = Convert.ToDecimal(txtrate1.Text.ToString());
+                optionRate = Convert.ToDecimal(txtrate1.Text);
             }
 
             if (ddlrmainacc.Text == "0")
@@ -429,16 +429,16 @@ public partial class management_fee : System.Web.UI.Page, System.Web.SessionStat
             else
             {
                 // Single quotes are doubled so the code can sit inside the quoted SQL literal.
-                group = txtGroup_hidden.Text.ToString().Replace("'", "''");
+                group = txtGroup_hidden.Text.Replace("'", "''");
             }
 
             // The rates go in as bare numbers, while text values are quoted and escaped.
             // createuser is not quoted, so it has to stay numeric.
-            String Coninsert1 = "SebiFee_CompanyID='" + EscapeSqlLiteral(ddlcmpname.SelectedItem.Value) + "',SebiFee_ExchangeSegmentID='" + EscapeSqlLiteral(segment) + "',SebiFee_DateFrom='" + EscapeSqlLiteral(Dateedit.Value) + "',SebiFee_Rate=" + taxrate + ",SebiFee_RateOPT=" + taxrate1 + ",SebiFee_ApplicableFor='" + EscapeSqlLiteral(cmbcharge.SelectedItem.Value) + "',SebiFee_STApplicable='" + EscapeSqlLiteral(ddltaxapp.SelectedItem.Value) + "',SebiFee_GnAcCode='" + EscapeSqlLiteral(rmainacc) + "',SebiFee_SbAcCode='" + EscapeSqlLiteral(reacc) + "',SebiFee_GnAcCodeST='" + EscapeSqlLiteral(unracc) + "',SebiFee_SbAcCodeST='" + EscapeSqlLiteral(unreacc) + "',SebiFee_CreateUser=" + createuser + ",SebiFee_ModifyUser='" + EscapeSqlLiteral(lastmodifyuser) + "',SebiFee_ModifyDateTime='" + EscapeSqlLiteral(modifydate) + "',SebiFee_ChargeGroupID='" + group + "'";
+            String updateFields = "SebiFee_CompanyID='" + EscapeSqlLiteral(ddlcmpname.SelectedItem.Value) + "',SebiFee_ExchangeSegmentID='" + EscapeSqlLiteral(segment) + "',SebiFee_DateFrom='" + EscapeSqlLiteral(Dateedit.Value) + "',SebiFee_Rate=" + feeRate + ",SebiFee_RateOPT=" + optionRate + ",SebiFee_ApplicableFor='" + EscapeSqlLiteral(cmbcharge.SelectedItem.Value) + "',SebiFee_STApplicable='" + EscapeSqlLiteral(ddltaxapp.SelectedItem.Value) + "',SebiFee_GnAcCode='" + EscapeSqlLiteral(rmainacc) + "',SebiFee_SbAcCode='" + EscapeSqlLiteral(reacc) + "',SebiFee_GnAcCodeST='" + EscapeSqlLiteral(unracc) + "',SebiFee_SbAcCodeST='" + EscapeSqlLiteral(unreacc) + "',SebiFee_CreateUser=" + createuser + ",SebiFee_ModifyUser='" + EscapeSqlLiteral(lastmodifyuser) + "',SebiFee_ModifyDateTime='" + EscapeSqlLiteral(modifydate) + "',SebiFee_ChargeGroupID='" + group + "'";
             // The current row is copied to the log with status 'U' before the update. Swapping
             // these two calls would log the new values instead of the old ones.
             oDBEngine.InsertDataFromAnotherTable("Config_SebiFee_Log(SebiFee_ID, SebiFee_CompanyID, SebiFee_ExchangeSegmentID, SebiFee_ChargeGroupID, SebiFee_DateFrom, SebiFee_DateTo, SebiFee_Rate, SebiFee_STApplicable, SebiFee_ApplicableFor, SebiFee_GnAcCode,SebiFee_SbAcCode,SebiFee_GnAcCodeST,SebiFee_SbAcCodeST,SebiFee_CreateUser,SebiFee_CreateDate,SebiFee_ModifyUser,SebiFee_ModifyDateTime,SebiFee_Status,SebiFee_RateOPT)", "Config_SebiFee", "SebiFee_ID, SebiFee_CompanyID, SebiFee_ExchangeSegmentID, SebiFee_ChargeGroupID, SebiFee_DateFrom, SebiFee_DateTo, SebiFee_Rate, SebiFee_STApplicable, SebiFee_ApplicableFor, SebiFee_GnAcCode,SebiFee_SbAcCode,SebiFee_GnAcCodeST,SebiFee_SbAcCodeST,SebiFee_CreateUser,SebiFee_CreateDate,SebiFee_ModifyUser,SebiFee_ModifyDateTime,'U',SebiFee_RateOPT", " SebiFee_ID='" + HttpContext.Current.Session["KeyVal"].ToString() + "'");
-            oDBEngine.SetFieldValue("Config_SebiFee", Coninsert1, " SebiFee_ID='" + HttpContext.Current.Session["KeyVal"].ToString() + "'");
+            oDBEngine.SetFieldValue("Config_SebiFee", updateFields, " SebiFee_ID='" + HttpContext.Current.Session["KeyVal"].ToString() + "'");
 
         }
         else
@@ -452,10 +452,10 @@ public partial class management_fee : System.Web.UI.Page, System.Web.SessionStat
                 // existing row with the same start date. The dates are compared as strings, so
                 // both sides must format the same way; for example, a stored 01/04/2010 matches an
                 // editor value of 01/04/2010.
-                DataTable dupdate = oDBEngine.GetDataTable("select Sebifee_DateFrom from Config_SebiFee where SebiFee_ExchangeSegmentID='" + Session["Usersegid"].ToString() + "' and SebiFee_CompanyID='" + Session["LastCompany"].ToString() + "' and SebiFee_ChargeGroupID='" + txtGroup_hidden.Text.ToString().Replace("'", "''") + "' ");
+                DataTable dupdate = oDBEngine.GetDataTable("select Sebifee_DateFrom from Config_SebiFee where SebiFee_ExchangeSegmentID='" + Session["Usersegid"].ToString() + "' and SebiFee_CompanyID='" + Session["LastCompany"].ToString() + "' and SebiFee_ChargeGroupID='" + txtGroup_hidden.Text.Replace("'", "''") + "' ");
                 for (int i = 0; i < dupdate.Rows.Count; i++)
                 {
-                    if (dupdate.Rows[i]["Sebifee_DateFrom"].ToString() == Convert.ToString(Dateedit.Value).ToString())
+                    if (dupdate.Rows[i]["Sebifee_DateFrom"].ToString() == Convert.ToString(Dateedit.Value))
                     {
                         chk = "checked";
                         // On a duplicate, the client is alerted and nothing is inserted.
@@ -472,8 +472,7 @@ public partial class management_fee : System.Web.UI.Page, System.Web.SessionStat
 
                     #region using Stored Procedure
 
-                    string TransConnection = ConfigurationSettings.AppSettings["DBConnectionDefault"];
-                    transaction_connection = new SqlConnection(TransConnection);
+                    transaction_connection = new SqlConnection(ConfigurationSettings.AppSettings["DBConnectionDefault"]);
                     transaction_connection.Open();
 
                     // command
@@ -568,7 +567,7 @@ public partial class management_fee : System.Web.UI.Page, System.Web.SessionStat
 
                     if (txtGroup_hidden.Text != "")
                     {
-                        cmd.Parameters.AddWithValue("@SebiFee_ChargeGroupID", txtGroup_hidden.Text.ToString());
+                        cmd.Parameters.AddWithValue("@SebiFee_ChargeGroupID", txtGroup_hidden.Text);
                     }
                     else
                     {
@@ -629,12 +628,10 @@ public partial class management_fee : System.Web.UI.Page, System.Web.SessionStat
     /// </summary>
     void ICallbackEventHandler.RaiseCallbackEvent(string eventArgument)
     {
-        string s = eventArgument.ToString();
-        string strSplitCommand = eventArgument;
-        string[] strSplitArr = strSplitCommand.Split('~');
+        string[] strSplitArr = eventArgument.Split('~');
         if (strSplitArr[0] == "AccRel")
         {
-            Session["Key"] = strSplitArr[1].ToString();
+            Session["Key"] = strSplitArr[1];
 
             DT = oDBEngine.GetDataTable(" Master_MainAccount ", "MainAccount_SubLedgerType", " MainAccount_AccountCode='" + strSplitArr[1].Replace("'", "''") + "'");
 
@@ -657,7 +654,7 @@ public partial class management_fee : System.Web.UI.Page, System.Web.SessionStat
 
         if (strSplitArr[0] == "AccUnRel")
         {
-            Session["Key"] = strSplitArr[1].ToString();
+            Session["Key"] = strSplitArr[1];
 
             DT = oDBEngine.GetDataTable(" Master_MainAccount ", "MainAccount_SubLedgerType", " MainAccount_AccountCode='" + strSplitArr[1].Replace("'", "''") + "'");
 
@@ -679,7 +676,7 @@ public partial class management_fee : System.Web.UI.Page, System.Web.SessionStat
 
         if (strSplitArr[0] == "Segment")
         {
-            Session["Key"] = strSplitArr[1].ToString();
+            Session["Key"] = strSplitArr[1];
 
             DT = oDBEngine.GetDataTable("tbl_master_companyExchange", "exch_segmentId", " exch_compId='" + strSplitArr[1].Replace("'", "''") + "'");
 
