@@ -172,13 +172,12 @@ public partial class management_OfflineClient_FirstHolder : System.Web.UI.Page
         NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_FirstHolderPOAMappingN"] = FirstHolderPOAMappingN.Text.Trim();
         NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_FirstHolderEmail"] = FirstHolderEmail.Text.Trim();
         NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_FirstHolderMobile"] = FirstHolderMobile.Text.Trim();
-        NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_FirstHolderSMSFacility"] = FirstHolderSMSFacility.SelectedValue.ToString();
-        NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_FirstHolderAuthFlag"] = FirstHolderAuthFlag.SelectedValue.ToString();
-        NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_FirstHolderPANFlag"] = FirstHolderPANFlag.SelectedValue.ToString();
-        NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_FirstHolderNoNominationFlag"] = FirstHolderNoNominationFlag.SelectedValue.ToString();
+        NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_FirstHolderSMSFacility"] = FirstHolderSMSFacility.SelectedValue;
+        NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_FirstHolderAuthFlag"] = FirstHolderAuthFlag.SelectedValue;
+        NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_FirstHolderPANFlag"] = FirstHolderPANFlag.SelectedValue;
+        NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_FirstHolderNoNominationFlag"] = FirstHolderNoNominationFlag.SelectedValue;
         NsdlOfflineAccountNew.Rows[0]["NsdlOfflineAccount_FirstHolderAuthSignatoriesN"] = FirstHolderAuthSignatoriesN.Text.Trim();
 
-        Session["DataInserted"] = null;
         Session["DataInserted"] = DataInserted;
         try
         {
@@ -195,7 +194,7 @@ public partial class management_OfflineClient_FirstHolder : System.Web.UI.Page
 
     public void ValueAllocationFromXML(int ID)
     {
-        OfflineClient_XMLPATH = OfflineClient_XMLPATH = "../Documents/NSDLOfflineClientXML/" + System.Web.HttpContext.Current.Session["userid"].ToString() + "offlineClientID" + ID.ToString() + ".xml";
+        OfflineClient_XMLPATH = "../Documents/NSDLOfflineClientXML/" + System.Web.HttpContext.Current.Session["userid"].ToString() + "offlineClientID" + ID.ToString() + ".xml";
         Session["DataInserted"] = null;
 
         try

@@ -61,9 +61,8 @@ public partial class management_OfflineClient_Signature : System.Web.UI.Page, Sy
 
     protected void NSDLOfflineAccSig_RowDeleting(object sender, DevExpress.Web.Data.ASPxDataDeletingEventArgs e)
     {
-        string[,] deleteFileLocation = new string[,] { };
         int key = Convert.ToInt32(e.Keys["Id"].ToString(), 10);
-        deleteFileLocation = oDBEngine.GetFieldValue("Trans_NSDLOfflineSignature", "NsdlOfflineSignature_Location", " NsdlOfflineSignature_ID= " + key, 1);
+        string[,] deleteFileLocation = oDBEngine.GetFieldValue("Trans_NSDLOfflineSignature", "NsdlOfflineSignature_Location", " NsdlOfflineSignature_ID= " + key, 1);
         oDBEngine.DeleteValue("Trans_NSDLOfflineSignature", " NsdlOfflineSignature_ID= " + key);
         String path = Server.MapPath(NSDLofflineClientSignature_Path) + deleteFileLocation[0, 0];
         try
@@ -91,30 +90,29 @@ public partial class management_OfflineClient_Signature : System.Web.UI.Page, Sy
 
     protected void NSDLOfflineAccSig_RowInserting(object sender, DevExpress.Web.Data.ASPxDataInsertingEventArgs e)
     {
-        string m_strFileName = Convert.ToString(Session["location"]);
+        string uploadedPath = Convert.ToString(Session["location"]);
         Session["location"] = null;
-        if (m_strFileName == "") { e.Cancel = true; return; }
+        if (uploadedPath == "") { e.Cancel = true; return; }
         int accountId = int.Parse(HttpContext.Current.Session["KeyVal"].ToString());
         int createUser = int.Parse(HttpContext.Current.Session["userid"].ToString());
         string createDate = oDBEngine.GetDate().ToString();
-        DBEngine myDB = new DBEngine(System.Configuration.ConfigurationManager.AppSettings["DBConnectionDefault"]);
-        FileInfo objFile1 = new FileInfo(m_strFileName);
-        String fileName = Path.GetFileName(m_strFileName);
-        long fileSize1 = objFile1.Length;
-        if (fileName != "" && fileSize1 <= 65536)
+        FileInfo uploadedFile = new FileInfo(uploadedPath);
+        String fileName = Path.GetFileName(uploadedPath);
+        long fileSize = uploadedFile.Length;
+        if (fileName != "" && fileSize <= 65536)
         {
-            string fileData = objConverter.GetAutoGenerateNo();
+            string autoNo = objConverter.GetAutoGenerateNo();
             string SegmentID = HttpContext.Current.Session["usersegid"].ToString() + "_";
-            string FullfilePath = SegmentID + HttpContext.Current.Session["userid"].ToString() + fileData + fileName;
-            string strFullPath = Server.MapPath(NSDLofflineClientSignature_Path) + FullfilePath;
-            objFile1.CopyTo(strFullPath, true);
+            string signatureFileName = SegmentID + HttpContext.Current.Session["userid"].ToString() + autoNo + fileName;
+            string strFullPath = Server.MapPath(NSDLofflineClientSignature_Path) + signatureFileName;
+            uploadedFile.CopyTo(strFullPath, true);
             AccSigDataSource.InsertCommand = "[Insert_NSDLOfflineContactSignature]";
             AccSigDataSource.InsertParameters.Add("AccId", TypeCode.Int32, accountId.ToString());
-            AccSigDataSource.InsertParameters.Add("Signature_Location", TypeCode.String, FullfilePath.ToString());
-            AccSigDataSource.InsertParameters.Add("FileSize", TypeCode.Int32, fileSize1.ToString());
+            AccSigDataSource.InsertParameters.Add("Signature_Location", TypeCode.String, signatureFileName);
+            AccSigDataSource.InsertParameters.Add("FileSize", TypeCode.Int32, fileSize.ToString());
             AccSigDataSource.InsertParameters.Add("createUser", TypeCode.Int32, createUser.ToString());
         }
-        Directory.Delete(objFile1.DirectoryName, true);
+        Directory.Delete(uploadedFile.DirectoryName, true);
     }
     protected void selectSignatureFile_uploadComplete(object sender, DevExpress.Web.ASPxUploadControl.FileUploadCompleteEventArgs e)
     {

@@ -11,7 +11,7 @@
         <a href="javascript:gridProduct.PerformCallback('s');">Show Filter</a> |
         <a href="javascript:gridProduct.PerformCallback('All');">All Records</a>
         <dxwgv:ASPxGridView ID="gridProduct" runat="server" DataSourceID="NsdlCalendarDataSource" KeyFieldName="NsdlCalendar_ID"
-            AutoGenerateColumns="False" OnCustomCallback="gridEquity_CustomCallback">
+            AutoGenerateColumns="False" OnCustomCallback="gridProduct_CustomCallback">
             <Columns>
                 <dxwgv:GridViewDataDateColumn FieldName="NsdlCalendar_Date" Caption="Date" />
                 <dxwgv:GridViewDataTextColumn FieldName="NsdlCalendar_DayType" Caption="Day Type" />

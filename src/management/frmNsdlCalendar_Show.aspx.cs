@@ -19,8 +19,7 @@ public partial class management_frmNsdlCalendar_Show : System.Web.UI.Page
 
         if (!IsPostBack)
         {
-            string path1 = HttpContext.Current.Request.Url.ToString();
-            oDBEngine.Call_CheckPageaccessebility(path1);
+            oDBEngine.Call_CheckPageaccessebility(HttpContext.Current.Request.Url.ToString());
 
 
         }
@@ -35,7 +34,7 @@ public partial class management_frmNsdlCalendar_Show : System.Web.UI.Page
         Page.ClientScript.RegisterStartupScript(GetType(), "heightL", "<script>height();</script>");
 
     }
-    protected void gridEquity_CustomCallback(object sender, ASPxGridViewCustomCallbackEventArgs e)
+    protected void gridProduct_CustomCallback(object sender, ASPxGridViewCustomCallbackEventArgs e)
     {
         if (e.Parameters == "s")
         {

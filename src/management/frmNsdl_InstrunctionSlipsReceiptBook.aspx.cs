@@ -323,9 +323,9 @@ public partial class management_frmNsdl_InstrunctionSlipsReceiptBook : System.We
                 double HoldingvalueCDSL = objclsCdslHolding.ShowCdslHoldingValueTotalNew(ds.Tables[0].Rows[0]["CdslClients_BOID"].ToString());
                 ASPxButton1.Text = oconverter.getFormattedvaluecheckorginaldecimaltwoorfour(Convert.ToDecimal(HoldingvalueCDSL));
                 ViewState["hiddenaccholder"] = ds.Tables[0].Rows[0]["CdslClients_FirstHolderName"].ToString();
-                string cdhdt = objclsCdslHolding.HoldingDate;
-                cdhdt = Convert.ToDateTime(cdhdt).ToString("dd MMMM yyyy");
-                ViewState["hiddenholdingdate"] = cdhdt;
+                string holdingDate = objclsCdslHolding.HoldingDate;
+                holdingDate = Convert.ToDateTime(holdingDate).ToString("dd MMMM yyyy");
+                ViewState["hiddenholdingdate"] = holdingDate;
 
 
                 if (ViewState["hiddenaccholder"] != null)
@@ -379,7 +379,7 @@ public partial class management_frmNsdl_InstrunctionSlipsReceiptBook : System.We
         {
             System.Threading.Thread.Sleep(3000);
             Session["usersegid"].ToString();
-            string s1 = "";
+            string slipQuery = "";
             string benId = "";
 
             using (SqlConnection con = new SqlConnection(ConfigurationManager.AppSettings["DBConnectionDefault"]))
@@ -387,22 +387,22 @@ public partial class management_frmNsdl_InstrunctionSlipsReceiptBook : System.We
 
                 if (hiddenSegment.Value == "c")
                 {
-                    s1 = "select DpSlipsUsage_Status from Trans_DpSlipsUsage where DpSlipsUsage_DPID=@DPID and DpSlipsUsage_SlipNumber=@SlipNumber and DpSlipsUsage_BenID=@BenID and  DpSlipsUsage_SlipType=@SlipType";
+                    slipQuery = "select DpSlipsUsage_Status from Trans_DpSlipsUsage where DpSlipsUsage_DPID=@DPID and DpSlipsUsage_SlipNumber=@SlipNumber and DpSlipsUsage_BenID=@BenID and  DpSlipsUsage_SlipType=@SlipType";
                     benId = hiddenbenaccno.Value.Substring(5);
 
                 }
                 else
                 {
-                    s1 = "select DpSlipsUsage_Status from Trans_DpSlipsUsage where DpSlipsUsage_DPID=@DPID and DpSlipsUsage_SlipNumber=@SlipNumber and DpSlipsUsage_BenID=@BenID and DpSlipsUsage_SlipType=@SlipType";
+                    slipQuery = "select DpSlipsUsage_Status from Trans_DpSlipsUsage where DpSlipsUsage_DPID=@DPID and DpSlipsUsage_SlipNumber=@SlipNumber and DpSlipsUsage_BenID=@BenID and DpSlipsUsage_SlipType=@SlipType";
                     benId = hiddenbenaccno.Value;
 
                 }
-                using (SqlCommand cmd = new SqlCommand(s1, con))
+                using (SqlCommand cmd = new SqlCommand(slipQuery, con))
                 {
                     cmd.Parameters.AddWithValue("@DPID", hiddenclientdpid.Value);
                     cmd.Parameters.AddWithValue("@SlipNumber", txtSlip.Text.Trim());
                     cmd.Parameters.AddWithValue("@BenID", benId);
-                    cmd.Parameters.AddWithValue("@SlipType", Convert.ToString(ddlSlipType.SelectedItem.Value));
+                    cmd.Parameters.AddWithValue("@SlipType", ddlSlipType.SelectedItem.Value);
 
                     using (SqlDataAdapter da = new SqlDataAdapter(cmd))
                     {
@@ -413,8 +413,7 @@ public partial class management_frmNsdl_InstrunctionSlipsReceiptBook : System.We
                             if (dt.Rows[0][0].ToString() == "3")
                             {
 
-                                string cancel = "alert('The slip number entered is canceled');";
-                                ScriptManager.RegisterStartupScript(this, this.GetType(), "cankey", cancel, true);
+                                ScriptManager.RegisterStartupScript(this, this.GetType(), "cankey", "alert('The slip number entered is canceled');", true);
                                 pnlShowData.Visible = false;
                             }
                             else if (dt.Rows[0][0].ToString() == "0")
@@ -429,8 +428,7 @@ public partial class management_frmNsdl_InstrunctionSlipsReceiptBook : System.We
                             else
                             {
 
-                                string used = "alert('The slip number entered has already been used');";
-                                ScriptManager.RegisterStartupScript(this, this.GetType(), "key", used, true);
+                                ScriptManager.RegisterStartupScript(this, this.GetType(), "key", "alert('The slip number entered has already been used');", true);
                                 pnlShowData.Visible = false;
 
                             }
@@ -438,8 +436,7 @@ public partial class management_frmNsdl_InstrunctionSlipsReceiptBook : System.We
                         else
                         {
 
-                            string nodt = "alert('No slip is found');";
-                            ScriptManager.RegisterStartupScript(this, this.GetType(), "nokey", nodt, true);
+                            ScriptManager.RegisterStartupScript(this, this.GetType(), "nokey", "alert('No slip is found');", true);
                             pnlShowData.Visible = false;
                         }
                     }
@@ -535,7 +532,7 @@ public partial class management_frmNsdl_InstrunctionSlipsReceiptBook : System.We
             cmd.Parameters.AddWithValue("@SlipsInwardRegister_BatchDateTime", System.DBNull.Value);
             cmd.Parameters.AddWithValue("@SlipsInwardRegister_CreateUser", Convert.ToInt32(HttpContext.Current.Session["userid"].ToString()));
             cmd.Parameters.AddWithValue("@SlipsInwardRegister_CreateDateTime", oDBEngine.GetDate());
-            cmd.Parameters.AddWithValue("@SlipsInwardRegister_ModifyUser", Convert.ToInt32("0"));
+            cmd.Parameters.AddWithValue("@SlipsInwardRegister_ModifyUser", 0);
             cmd.Parameters.AddWithValue("@SlipsInwardRegister_ModifyDateTime", System.DBNull.Value);
 
             try { exec = cmd.ExecuteNonQuery(); }
