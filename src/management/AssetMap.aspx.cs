@@ -127,12 +127,12 @@ public partial class management_AssetMap : System.Web.UI.Page
 
     protected void gridasset_RowDeleting(object sender, DevExpress.Web.Data.ASPxDataDeletingEventArgs e)
     {       
-        DBEngine rwobj = new DBEngine(string.Empty);
+        DBEngine dbEngine = new DBEngine(string.Empty);
         // Convert.ToInt64 throws on a non-numeric key. With the invariant format, the condition
         // text holds only digits and an optional minus sign.
         long assetMapId = Convert.ToInt64(e.Keys[0]);
         string key = assetMapId.ToString(System.Globalization.CultureInfo.InvariantCulture);
-        rwobj.DeleteValue("Config_AssetMap", " AssetMap_ID=" + key);
+        dbEngine.DeleteValue("Config_AssetMap", " AssetMap_ID=" + key);
         // The row is already removed by the query above, so the grid's own delete is cancelled and
         // the grid is refilled from the table.
         e.Cancel = true;
@@ -145,7 +145,6 @@ public partial class management_AssetMap : System.Web.UI.Page
         // Only data rows carry AssetMap_ID. Header, footer and group rows are skipped.
         if (e.RowType != GridViewRowType.Data)
             return;
-        int Visibleindex = e.VisibleIndex;
         string AssetId = e.GetValue("AssetMap_ID").ToString();
 
         // The Modify cell index depends on which columns Page_Load leaves visible. It is cell 9

@@ -34,21 +34,21 @@ public partial class Management_DutyRates_Int : System.Web.UI.Page
         Where IntDutyRates_id='" + SqlText(id) + "'");
         if (dt.Rows.Count == 0) return;
 
-        string[,] obj = oDBEngine.GetFieldValue("Master_Exchange", "isnull(rtrim(Exchange_shortname),'')," +
+        string[,] exchangeFrom = oDBEngine.GetFieldValue("Master_Exchange", "isnull(rtrim(Exchange_shortname),'')," +
             "Exchange_id", "Exchange_id='" + dt.Rows[0]["IntDutyRates_ExchangeFrom"].ToString() + "'", 2);
-        txtexchangefrom.Text = obj[0, 0].ToString().Trim();
-        txtexchangefrom_hidden.Text = obj[0, 1].ToString().Trim();
+        txtexchangefrom.Text = exchangeFrom[0, 0].Trim();
+        txtexchangefrom_hidden.Text = exchangeFrom[0, 1].Trim();
 
-        string[,] obj1 = oDBEngine.GetFieldValue("Master_Exchange", "isnull(rtrim(Exchange_shortname),'')," +
+        string[,] exchangeTo = oDBEngine.GetFieldValue("Master_Exchange", "isnull(rtrim(Exchange_shortname),'')," +
             "Exchange_id", "Exchange_id='" + dt.Rows[0]["IntDutyRates_ExchangeTo"].ToString() + "'", 2);
-        txtexchangeto.Text = obj1[0, 0].ToString().Trim();
-        txtexchangeto_hidden.Text = obj1[0, 1].ToString().Trim();
+        txtexchangeto.Text = exchangeTo[0, 0].Trim();
+        txtexchangeto_hidden.Text = exchangeTo[0, 1].Trim();
 
-        string[,] obj2 = oDBEngine.GetFieldValue("Master_Products", "isnull(rtrim(Products_Name),'')+" +
+        string[,] asset = oDBEngine.GetFieldValue("Master_Products", "isnull(rtrim(Products_Name),'')+" +
             "' ['+isnull(rtrim(Products_ShortName),'')+']'," +
             "Products_ID", "Products_ID='" + dt.Rows[0]["IntDutyRates_AssetID"].ToString() + "'", 2);
-        txtasset.Text = obj2[0, 0].ToString().Trim();
-        txtasset_hidden.Text = obj2[0, 1].ToString().Trim();
+        txtasset.Text = asset[0, 0].Trim();
+        txtasset_hidden.Text = asset[0, 1].Trim();
 
         dtDate.Date = Convert.ToDateTime(dt.Rows[0]["IntDutyRates_Date"]);
         txtRate.Text = Convert.ToString(dt.Rows[0]["IntDutyRates_Rate"]);
@@ -81,9 +81,7 @@ public partial class Management_DutyRates_Int : System.Web.UI.Page
             }
             else
             {
-                GenericMethod Gm = new GenericMethod();
-                DateTime dt = Gm.GetDate();
-                dtDate.Date = dt;
+                dtDate.Date = Gm.GetDate();
             }
         }
         txtexchangefrom.Attributes.Add("onkeyup", "CallAjax(this,'GenericAjaxList',event,'" +
@@ -116,7 +114,7 @@ public partial class Management_DutyRates_Int : System.Web.UI.Page
         string[,] objsearch = oDBEngine.GetFieldValue("Trans_IntDutyRates", "1",
          csvCondition, 1);
 
-        result = objsearch[0, 0].ToString();
+        result = objsearch[0, 0];
 
         if (result != "n")
         {
@@ -138,7 +136,7 @@ public partial class Management_DutyRates_Int : System.Web.UI.Page
         string[,] objsearch = oDBEngine.GetFieldValue("Trans_IntDutyRates", "IntDutyRates_ID",
         csvCondition, 1);
 
-        result = objsearch[0, 0].ToString();
+        result = objsearch[0, 0];
 
         if (result != "n")
         {
@@ -176,11 +174,8 @@ public partial class Management_DutyRates_Int : System.Web.UI.Page
     #region Function For updating Rates
     private int UpdateValue(string id)
     {
-        int status;
-        status = oDBEngine.SetFieldValue("Trans_IntDutyRates", "IntDutyRates_Rate='" + SqlText(txtRate.Text) + "'",
+        return oDBEngine.SetFieldValue("Trans_IntDutyRates", "IntDutyRates_Rate='" + SqlText(txtRate.Text) + "'",
         "IntDutyRates_ID='" + SqlText(id) + "'");
-
-        return status;
     }
     #endregion
 
@@ -192,7 +187,7 @@ public partial class Management_DutyRates_Int : System.Web.UI.Page
         int updatestatus = 0;
         int exists = 0;
         string outputScript = "";
-        string strScript = "";
+        string encodedId = "";
 
         string exchangeFrom = "";
         string exchangeTo = "";
@@ -229,8 +224,8 @@ public partial class Management_DutyRates_Int : System.Web.UI.Page
                 if (exists == 1)
                 {
                     status = InsertValue(exchangeFrom, exchangeTo);
-                    strScript = HttpUtility.JavaScriptStringEncode(id);
-                    outputScript = "<script language='javascript'>window.opener.PopulateGrid('" + strScript + "');window.close();</script>";
+                    encodedId = HttpUtility.JavaScriptStringEncode(id);
+                    outputScript = "<script language='javascript'>window.opener.PopulateGrid('" + encodedId + "');window.close();</script>";
                     ClientScript.RegisterStartupScript(this.GetType(), "JScript", outputScript);
                     if (status > 0)
                     {
@@ -251,8 +246,8 @@ public partial class Management_DutyRates_Int : System.Web.UI.Page
                     if (updatestatus > 0)
                     {
                         status = InsertValue(exchangeFrom, exchangeTo);
-                        strScript = HttpUtility.JavaScriptStringEncode(id);
-                        outputScript = "<script language='javascript'>window.opener.PopulateGrid('" + strScript + "');window.close();</script>";
+                        encodedId = HttpUtility.JavaScriptStringEncode(id);
+                        outputScript = "<script language='javascript'>window.opener.PopulateGrid('" + encodedId + "');window.close();</script>";
                         ClientScript.RegisterStartupScript(this.GetType(), "JScript", outputScript);
                         if (status > 0)
                         {
@@ -288,8 +283,8 @@ public partial class Management_DutyRates_Int : System.Web.UI.Page
                         ,IntDutyRates_Rate='" + SqlText(txtRate.Text) + "'",
                      "IntDutyRates_ID='" + SqlText(id) + "'");
 
-                    strScript = HttpUtility.JavaScriptStringEncode(id);
-                    outputScript = "<script language='javascript'>window.opener.PopulateGrid('" + strScript + "');window.close();</script>";
+                    encodedId = HttpUtility.JavaScriptStringEncode(id);
+                    outputScript = "<script language='javascript'>window.opener.PopulateGrid('" + encodedId + "');window.close();</script>";
                     ClientScript.RegisterStartupScript(this.GetType(), "JScript", outputScript);
                     if (success > 0)
                     {

@@ -123,9 +123,7 @@ public partial class management_FXCoversionPremiumRateEntry : System.Web.UI.Page
 
         if (Check == 1)
         {
-            DataTable DtInformation = (DataTable)Session["EXLFxCPRateData"];
-
-            ExportToExcel_Generic(DtInformation, "2007");
+            ExportToExcel_Generic((DataTable)Session["EXLFxCPRateData"], "2007");
         }
     }
     private void ExportToExcel_Generic(DataTable Dt, string ExcelVersion)
@@ -180,20 +178,20 @@ public partial class management_FXCoversionPremiumRateEntry : System.Web.UI.Page
             Dt.AcceptChanges();
 
 
-            string[] Headercaption ={"V","V","V","V","V","D","D","V"};
-            string[] colwidth ={"50","50","50","50","50","20,8","20,8","50"};
+            string[] columnTypes ={"V","V","V","V","V","D","D","V"};
+            string[] columnSizes ={"50","50","50","50","50","20,8","20,8","50"};
             string[] ColumnWidth ={"10","10","20","15","15","15","15","15"};
 
-            string FileName = oDBEngine.GetDate(113).ToString();
-            string date_now = FileName.Replace(":", "");
+            string dateText = oDBEngine.GetDate(113);
+            string date_now = dateText.Replace(":", "");
             date_now = date_now.Replace(" ", "");
 
-            string username = "FxCoversionPremiumRate_" + date_now;
+            string fileName = "FxCoversionPremiumRate_" + date_now;
             FC_Path = "~/Documents/";
-            string[] rptDataInfo ={FileName, "", "FX Coversion Premium Rate"};
+            string[] rptDataInfo ={dateText, "", "FX Coversion Premium Rate"};
 
 
-            objGenericExcelExport.ExportToExcel(Headercaption, colwidth, ColumnWidth, Dt, Server.MapPath(FC_Path), ExcelVersion, username, rptDataInfo, null);
+            objGenericExcelExport.ExportToExcel(columnTypes, columnSizes, ColumnWidth, Dt, Server.MapPath(FC_Path), ExcelVersion, fileName, rptDataInfo, null);
         }
     }
 
@@ -244,11 +242,10 @@ public partial class management_FXCoversionPremiumRateEntry : System.Web.UI.Page
     protected void GridFXPR_HtmlRowCreated(object sender, ASPxGridViewTableRowEventArgs e)
     {
         if (e.RowType != GridViewRowType.Data) return;
-        int VisibleIndex = e.VisibleIndex;
-        string strTenderID = e.GetValue("FxPremium_ID").ToString();
+        string fxPremiumId = e.GetValue("FxPremium_ID").ToString();
         e.Row.Cells[8].Style.Add("cursor", "hand");
         e.Row.Cells[8].ToolTip = "Click here to Change !";
-        e.Row.Cells[8].Attributes.Add("onclick", "javascript:Changestatus('" + strTenderID + "');");
+        e.Row.Cells[8].Attributes.Add("onclick", "javascript:Changestatus('" + fxPremiumId + "');");
         e.Row.Cells[8].Style.Add("color", "Blue");
     }
 }

@@ -94,7 +94,7 @@ public partial class management_LiborRateEntry : System.Web.UI.Page, System.Web.
             string[] HeadercolumnSetting = { "50", "50", "50", "20,8", "50" };
             string[] Columns = { "10", "20", "15", "15", "15" };
 
-            string Datetime = oDBEngine.GetDate(113).ToString();
+            string Datetime = oDBEngine.GetDate(113);
 
             string strdatetime = Datetime.Replace(":", "");
             strdatetime = strdatetime.Replace(" ", "");
@@ -103,7 +103,7 @@ public partial class management_LiborRateEntry : System.Web.UI.Page, System.Web.
             location = "~/Documents/";
 
             string[] HeaderCaption = { Datetime, "", "Libor Rate" };
-            objGridToExcelConverter.ExportToExcel(DatatypeSetting, HeadercolumnSetting, Columns, Dt, Server.MapPath(location), ExcelVersion, FileName, HeaderCaption, (string[])null);
+            objGridToExcelConverter.ExportToExcel(DatatypeSetting, HeadercolumnSetting, Columns, Dt, Server.MapPath(location), ExcelVersion, FileName, HeaderCaption, null);
 
         }
 
@@ -129,7 +129,7 @@ public partial class management_LiborRateEntry : System.Web.UI.Page, System.Web.
     {
         DBEngine objDbEngine = new DBEngine(string.Empty);
         string LiborId = e.Keys[0].ToString();
-        ((Dictionary<string, object>)GridFXMR.JSProperties)["cpMessage"] = "";
+        GridFXMR.JSProperties["cpMessage"] = "";
 
         long liborIdNumber;
         if (!long.TryParse(LiborId, out liborIdNumber))
@@ -143,7 +143,7 @@ public partial class management_LiborRateEntry : System.Web.UI.Page, System.Web.
         DataTable ChkDT = objDbEngine.GetDataTable("select Libor_DateTo from Trans_Libor where Libor_ID='" + LiborId + "'");
         if (ChkDT.Rows.Count > 0 && ChkDT.Rows[0]["Libor_DateTo"].ToString().Trim() != "")
         {
-            ((Dictionary<string, object>)GridFXMR.JSProperties)["cpMessage"] = "Record is not allow to Delete as there is Rate Till Date exists.";
+            GridFXMR.JSProperties["cpMessage"] = "Record is not allow to Delete as there is Rate Till Date exists.";
         }
         else
         {
@@ -158,13 +158,12 @@ public partial class management_LiborRateEntry : System.Web.UI.Page, System.Web.
         if (e.RowType != GridViewRowType.Data) return;
 
 
-        int index = e.VisibleIndex;
-        string cnt = ((e.GetValue("Libor_ID")).ToString());
+        string liborId = e.GetValue("Libor_ID").ToString();
 
 
         e.Row.Cells[5].Style.Add("cursor", "hand");
         e.Row.Cells[5].ToolTip = "Click here to Modify !";
-        e.Row.Cells[5].Attributes.Add("onclick", "javascript:Changestatus('" + cnt + "');");
+        e.Row.Cells[5].Attributes.Add("onclick", "javascript:Changestatus('" + liborId + "');");
         e.Row.Cells[5].Style.Add("color", "Blue");
 
     }
