@@ -40,20 +40,20 @@ public class GridPageTests
     [Fact]
     public void NsdlCalendarFilterRowNarrowsAndAllClears()
     {
-        Db.Exec("insert into master_nsdlcalendar (nsdlcalendar_date, nsdlcalendar_daytype, nsdlcalendar_description) values ('2027-01-26', 'Holiday', 'T4 Republic Day'), ('2027-03-05', 'Holiday', 'T4 Holi')");
+        Db.Exec("insert into master_nsdlcalendar (nsdlcalendar_date, nsdlcalendar_daytype, nsdlcalendar_description) values ('2027-01-26', 'Holiday', 'Test Republic Day'), ('2027-03-05', 'Holiday', 'Test Holi')");
         try
         {
             var browser = new Browser();
             var page = browser.Get("management/frmNsdlCalendar_Show.aspx");
-            Assert.True(page.Has("T4 Republic Day") && page.Has("T4 Holi") && !page.Has("class=\"dxgvFilterRow"), page.Html);
+            Assert.True(page.Has("Test Republic Day") && page.Has("Test Holi") && !page.Has("class=\"dxgvFilterRow"), page.Html);
             var shown = browser.PostBack(page, "gridProduct", "CB:s");
             Assert.True(shown.Has("class=\"dxgvFilterRow"));
-            var filtered = browser.PostBack(shown, "gridProduct", "FLT:", new Dictionary<string, string> { ["gridProduct$F2"] = "T4 Rep" });
-            Assert.True(filtered.Has("T4 Republic Day") && !filtered.Has("T4 Holi"));
+            var filtered = browser.PostBack(shown, "gridProduct", "FLT:", new Dictionary<string, string> { ["gridProduct$F2"] = "Test Rep" });
+            Assert.True(filtered.Has("Test Republic Day") && !filtered.Has("Test Holi"));
             var all = browser.PostBack(filtered, "gridProduct", "CB:All");
-            Assert.True(all.Has("T4 Republic Day") && all.Has("T4 Holi"));
+            Assert.True(all.Has("Test Republic Day") && all.Has("Test Holi"));
         }
-        finally { Db.Exec("delete from master_nsdlcalendar where nsdlcalendar_description like 'T4 %'"); }
+        finally { Db.Exec("delete from master_nsdlcalendar where nsdlcalendar_description like 'Test %'"); }
     }
 
     [Fact]
@@ -69,13 +69,13 @@ public class GridPageTests
     [Fact]
     public void SfoodingOpensWithLodgingGrid()
     {
-        Db.Exec("insert into trans_lodging (lodging_date, lodging_place, lodging_hotel, lodging_amount) values ('2026-05-04', 'Pune', 'T4 Hotel', 2500)");
+        Db.Exec("insert into trans_lodging (lodging_date, lodging_place, lodging_hotel, lodging_amount) values ('2026-05-04', 'Pune', 'Test Hotel', 2500)");
         try
         {
             var page = new Browser().Get("management/sales/Sfooding.aspx");
-            Assert.True(page.Has("id=\"gridLodging\"") && page.Has("T4 Hotel"), page.Html);
+            Assert.True(page.Has("id=\"gridLodging\"") && page.Has("Test Hotel"), page.Html);
         }
-        finally { Db.Exec("delete from trans_lodging where lodging_hotel = 'T4 Hotel'"); }
+        finally { Db.Exec("delete from trans_lodging where lodging_hotel = 'Test Hotel'"); }
     }
 
     [Fact]

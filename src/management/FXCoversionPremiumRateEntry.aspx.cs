@@ -43,11 +43,11 @@ public partial class management_FXCoversionPremiumRateEntry : System.Web.UI.Page
     protected void BindGrid()
     {
         string[] FieldsKey = new string[18];
-        string[] FieldsValue = new string[18];
+        string[] FieldsType = new string[18];
         string[] FieldsVal = new string[18];
 
         FieldsKey[0] = "Action";
-        FieldsValue[0] = "V";
+        FieldsType[0] = "V";
         FieldsVal[0] = "Show";
 
         FieldsKey[1] = "Insert_RateDate";
@@ -58,13 +58,13 @@ public partial class management_FXCoversionPremiumRateEntry : System.Web.UI.Page
         FieldsKey[6] = "Insert_ProfitRate";
         FieldsKey[7] = "Insert_LossRate";
 
-        FieldsValue[1] = "D";
-        FieldsValue[2] = "I";
-        FieldsValue[3] = "I";
-        FieldsValue[4] = "I";
-        FieldsValue[5] = "D";
-        FieldsValue[6] = "DE";
-        FieldsValue[7] = "DE";
+        FieldsType[1] = "D";
+        FieldsType[2] = "I";
+        FieldsType[3] = "I";
+        FieldsType[4] = "I";
+        FieldsType[5] = "D";
+        FieldsType[6] = "DE";
+        FieldsType[7] = "DE";
 
         FieldsVal[1] = "1900-01-01";
         FieldsVal[2] = "0";
@@ -82,13 +82,13 @@ public partial class management_FXCoversionPremiumRateEntry : System.Web.UI.Page
         FieldsKey[13] = "Update_ProfitRate";
         FieldsKey[14] = "Update_LossRate";
 
-        FieldsValue[8] = "D";
-        FieldsValue[9] = "I";
-        FieldsValue[10] = "I";
-        FieldsValue[11] = "I";
-        FieldsValue[12] = "D";
-        FieldsValue[13] = "DE";
-        FieldsValue[14] = "DE";
+        FieldsType[8] = "D";
+        FieldsType[9] = "I";
+        FieldsType[10] = "I";
+        FieldsType[11] = "I";
+        FieldsType[12] = "D";
+        FieldsType[13] = "DE";
+        FieldsType[14] = "DE";
 
         FieldsVal[8] = "1900-01-01";
         FieldsVal[9] = "0";
@@ -102,16 +102,16 @@ public partial class management_FXCoversionPremiumRateEntry : System.Web.UI.Page
         FieldsKey[16] = "Delete_FromCurrency";
         FieldsKey[17] = "Delete_ToCurrency";
 
-        FieldsValue[15] = "D";
-        FieldsValue[16] = "I";
-        FieldsValue[17] = "I";
+        FieldsType[15] = "D";
+        FieldsType[16] = "I";
+        FieldsType[17] = "I";
 
         FieldsVal[15] = "1900-01-01";
         FieldsVal[16] = "0";
         FieldsVal[17] = "0";
 
 
-        DataTable dtGrid = SQLProcedures.SelectProcedureArr("InsertFetchUpDel_FXCoversionPremiumRate", FieldsKey, FieldsValue, FieldsVal);
+        DataTable dtGrid = SQLProcedures.SelectProcedureArr("InsertFetchUpDel_FXCoversionPremiumRate", FieldsKey, FieldsType, FieldsVal);
         Session["EXLFxCPRateData"] = dtGrid;
         GridFXPR.DataSource = dtGrid;
         GridFXPR.DataBind();

@@ -122,8 +122,8 @@ public partial class management_expirytradegenerationFo  : System.Web.UI.Page, S
     private void SPFutGenerateCall()
     {
         string[] key = new string[9];
-        string[] value = new string[9];
         string[] datatype = new string[9];
+        string[] value = new string[9];
         key[0] = "segment";
         key[1] = "expirydate";
         key[2] = "MasterSegment";
@@ -133,36 +133,36 @@ public partial class management_expirytradegenerationFo  : System.Web.UI.Page, S
         key[6] = "creatuser";
         key[7] = "Settno";
         key[8] = "SettType";
-        value[0] = "V";
-        value[1] = "V";
-        value[2] = "V";
-        value[3] = "V";
-        value[4] = "V";
-        value[5] = "V";
-        value[6] = "V";
-        value[7] = "V";
-        value[8] = "V";
+        datatype[0] = "V";
+        datatype[1] = "V";
+        datatype[2] = "V";
+        datatype[3] = "V";
+        datatype[4] = "V";
+        datatype[5] = "V";
+        datatype[6] = "V";
+        datatype[7] = "V";
+        datatype[8] = "V";
 
-        datatype[0] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim();
-        datatype[1] = DtFor.Value.ToString().Trim();
-        datatype[2] = Session["ExchangeSegmentID"].ToString().Trim();
-        datatype[3] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
-        datatype[4] = "Fut";
-        datatype[5] = System.Web.HttpContext.Current.Session["LastFinYear"].ToString().Trim();
-        datatype[6] = System.Web.HttpContext.Current.Session["userid"].ToString().Trim();
+        value[0] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim();
+        value[1] = DtFor.Value.ToString().Trim();
+        value[2] = Session["ExchangeSegmentID"].ToString().Trim();
+        value[3] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
+        value[4] = "Fut";
+        value[5] = System.Web.HttpContext.Current.Session["LastFinYear"].ToString().Trim();
+        value[6] = System.Web.HttpContext.Current.Session["userid"].ToString().Trim();
         // LastSettNo must be at least 8 characters. The first 7 are the settlement number and the
-        // 8th is the settlement type, so a shorter value throws here.
-        datatype[7] = System.Web.HttpContext.Current.Session["LastSettNo"].ToString().Trim().Substring(0, 7);
-        datatype[8] = System.Web.HttpContext.Current.Session["LastSettNo"].ToString().Trim().Substring(7, 1);
+        // 8th is the settlement type, so a shorter datatype throws here.
+        value[7] = System.Web.HttpContext.Current.Session["LastSettNo"].ToString().Trim().Substring(0, 7);
+        value[8] = System.Web.HttpContext.Current.Session["LastSettNo"].ToString().Trim().Substring(7, 1);
         // Exchange segments 2, 5 and 20 use the FO procedure. Every other segment uses the
         // commodity/currency one.
         if (Session["ExchangeSegmentID"].ToString().Trim() == "2" || Session["ExchangeSegmentID"].ToString().Trim() == "5" || Session["ExchangeSegmentID"].ToString().Trim() == "20")
         {
-            ds = SQLProcedures.SelectProcedureArrDS("[Sp_ExpiryTradeGenerationFO]", key, value, datatype);
+            ds = SQLProcedures.SelectProcedureArrDS("[Sp_ExpiryTradeGenerationFO]", key, datatype, value);
         }
         else
         {
-            ds = SQLProcedures.SelectProcedureArrDS("[Report_ExpiryTradeGenerationCommCurrency]", key, value, datatype);
+            ds = SQLProcedures.SelectProcedureArrDS("[Report_ExpiryTradeGenerationCommCurrency]", key, datatype, value);
         }
         // Tables[1] holds the positions and Tables[0] row 0 holds a status. A status of "1" means
         // no rates exist for the date. An empty Tables[1] is reported before the status is read.
@@ -190,8 +190,8 @@ public partial class management_expirytradegenerationFo  : System.Web.UI.Page, S
     private void SPOptGenerateCall()
     {
         string[] key = new string[10];
-        string[] value = new string[10];
         string[] datatype = new string[10];
+        string[] value = new string[10];
         key[0] = "segment";
         key[1] = "expirydate";
         key[2] = "MasterSegment";
@@ -202,68 +202,68 @@ public partial class management_expirytradegenerationFo  : System.Web.UI.Page, S
         key[7] = "OPTIONTYPE";
         key[8] = "Expiry";
         key[9] = "INSTRUMENT";
-        value[0] = "V";
-        value[1] = "V";
-        value[2] = "V";
-        value[3] = "V";
-        value[4] = "V";
-        value[5] = "V";
-        value[6] = "V";
-        value[7] = "V";
-        value[8] = "V";
-        value[9] = "V";
+        datatype[0] = "V";
+        datatype[1] = "V";
+        datatype[2] = "V";
+        datatype[3] = "V";
+        datatype[4] = "V";
+        datatype[5] = "V";
+        datatype[6] = "V";
+        datatype[7] = "V";
+        datatype[8] = "V";
+        datatype[9] = "V";
 
 
-        datatype[0] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim();
-        datatype[1] = DtFor.Value.ToString().Trim();
-        datatype[2] = System.Web.HttpContext.Current.Session["ExchangeSegmentID"].ToString().Trim();
-        datatype[3] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
-        datatype[4] = DdlGenerationType.SelectedItem.Value.ToString().Trim();
-        datatype[5] = System.Web.HttpContext.Current.Session["LastFinYear"].ToString().Trim();
+        value[0] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim();
+        value[1] = DtFor.Value.ToString().Trim();
+        value[2] = System.Web.HttpContext.Current.Session["ExchangeSegmentID"].ToString().Trim();
+        value[3] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
+        value[4] = DdlGenerationType.SelectedItem.Value.ToString().Trim();
+        value[5] = System.Web.HttpContext.Current.Session["LastFinYear"].ToString().Trim();
         if (rdAssetAll.Checked)
         {
-            datatype[6] = "ALL";
+            value[6] = "ALL";
         }
         else
         {
-            datatype[6] =HiddenField_Product.Value.ToString().Trim();
+            value[6] =HiddenField_Product.Value.ToString().Trim();
         }
-        // If neither Call nor Put is checked, datatype[7] stays null and is passed that way.
+        // If neither Call nor Put is checked, value[7] stays null and is passed that way.
         if (ChkOptionTypeCall.Checked && ChkOptionTypePut.Checked)
         {
-            datatype[7] = "BOTH";
+            value[7] = "BOTH";
         }
         else if (ChkOptionTypeCall.Checked && !ChkOptionTypePut.Checked)
         {
-            datatype[7] = "CALL";
+            value[7] = "CALL";
         }
         else if (!ChkOptionTypeCall.Checked && ChkOptionTypePut.Checked)
         {
-            datatype[7] = "PUT";
+            value[7] = "PUT";
         }
         if (rdbExpiryAll.Checked) // if Expiry Option All 
         {
-            datatype[8] = "ALL";
+            value[8] = "ALL";
         }
         else
         {
-            datatype[8] =txtExpiry_hidden.Text.ToString().Trim();
+            value[8] =txtExpiry_hidden.Text.ToString().Trim();
         }
         if (rdbScripAll.Checked) // if Scrip Option All 
         {
-            datatype[9] = "ALL";
+            value[9] = "ALL";
         }
         else
         {
-             datatype[9] = txtScrip_hidden.Text.ToString().Trim();
+             value[9] = txtScrip_hidden.Text.ToString().Trim();
         }
         if (Session["ExchangeSegmentID"].ToString().Trim() == "2" || Session["ExchangeSegmentID"].ToString().Trim() == "5" || Session["ExchangeSegmentID"].ToString().Trim() == "20")
         {
-            ds = SQLProcedures.SelectProcedureArrDS("[ExpiryTradeGenerationOPTFO]", key, value, datatype);
+            ds = SQLProcedures.SelectProcedureArrDS("[ExpiryTradeGenerationOPTFO]", key, datatype, value);
         }
         else
         {
-            ds = SQLProcedures.SelectProcedureArrDS("[ExpiryTradeGenerationOPTCommCurrency]", key, value, datatype);
+            ds = SQLProcedures.SelectProcedureArrDS("[ExpiryTradeGenerationOPTCommCurrency]", key, datatype, value);
 
         }
         
@@ -444,8 +444,8 @@ public partial class management_expirytradegenerationFo  : System.Web.UI.Page, S
         }
 
         string[] key = new string[9];
-        string[] value = new string[9];
         string[] datatype = new string[9];
+        string[] value = new string[9];
         key[0] = "TABLEReport";
         key[1] = "segment";
         key[2] = "MasterSegment";
@@ -456,38 +456,38 @@ public partial class management_expirytradegenerationFo  : System.Web.UI.Page, S
         key[7] = "SettType";
         key[8] = "expirydate";
         // "X" marks the XML table parameter, while the others are plain values ("V").
-        value[0] = "X";
-        value[1] = "V";
-        value[2] = "V";
-        value[3] = "V";
-        value[4] = "V";
-        value[5] = "V";
-        value[6] = "V";
-        value[7] = "V";
-        value[8] = "V";
+        datatype[0] = "X";
+        datatype[1] = "V";
+        datatype[2] = "V";
+        datatype[3] = "V";
+        datatype[4] = "V";
+        datatype[5] = "V";
+        datatype[6] = "V";
+        datatype[7] = "V";
+        datatype[8] = "V";
        
 
-        datatype[0] = oconverter.ConvertDataTableToXML(dt); 
-        datatype[1] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim();
-        datatype[2] = Session["ExchangeSegmentID"].ToString().Trim();
-        datatype[3] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
-        datatype[4] = System.Web.HttpContext.Current.Session["LastFinYear"].ToString().Trim();
-        datatype[5] = System.Web.HttpContext.Current.Session["userid"].ToString().Trim();
+        value[0] = oconverter.ConvertDataTableToXML(dt); 
+        value[1] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim();
+        value[2] = Session["ExchangeSegmentID"].ToString().Trim();
+        value[3] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
+        value[4] = System.Web.HttpContext.Current.Session["LastFinYear"].ToString().Trim();
+        value[5] = System.Web.HttpContext.Current.Session["userid"].ToString().Trim();
         // These use the same 7 + 1 split of LastSettNo as the futures generate and have the same
         // 8-character minimum.
-        datatype[6] = System.Web.HttpContext.Current.Session["LastSettNo"].ToString().Trim().Substring(0, 7);
-        datatype[7] = System.Web.HttpContext.Current.Session["LastSettNo"].ToString().Trim().Substring(7, 1);
-        datatype[8] = DtFor.Value.ToString().Trim();
+        value[6] = System.Web.HttpContext.Current.Session["LastSettNo"].ToString().Trim().Substring(0, 7);
+        value[7] = System.Web.HttpContext.Current.Session["LastSettNo"].ToString().Trim().Substring(7, 1);
+        value[8] = DtFor.Value.ToString().Trim();
 
         // Routing by segment matches SPOptGenerateCall, so rows are inserted by the procedure
         // family that produced them.
         if (Session["ExchangeSegmentID"].ToString().Trim() == "2" || Session["ExchangeSegmentID"].ToString().Trim() == "5" || Session["ExchangeSegmentID"].ToString().Trim() == "20")
         {
-            ds = SQLProcedures.SelectProcedureArrDS("[ExpiryTradeGenerationOPTFO_INSERT]", key, value, datatype);
+            ds = SQLProcedures.SelectProcedureArrDS("[ExpiryTradeGenerationOPTFO_INSERT]", key, datatype, value);
         }
         else
         {
-            ds = SQLProcedures.SelectProcedureArrDS("[ExpiryTradeGenerationOPTCommCurrency_INSERT]", key, value, datatype);
+            ds = SQLProcedures.SelectProcedureArrDS("[ExpiryTradeGenerationOPTCommCurrency_INSERT]", key, datatype, value);
 
         }
         // The success message is shown regardless of what the insert procedure returns.
@@ -511,23 +511,23 @@ public partial class management_expirytradegenerationFo  : System.Web.UI.Page, S
     private void SPFutDeleteCall()
     {
         string[] key = new string[4];
-        string[] value = new string[4];
         string[] datatype = new string[4];
+        string[] value = new string[4];
         key[0] = "Segment";
         key[1] = "Expirydate";
         key[2] = "MasterSegment";
         key[3] = "Companyid";
-        value[0] = "V";
-        value[1] = "V";
-        value[2] = "V";
-        value[3] = "V";
-        datatype[0] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim();
-        datatype[1] = DtFor.Value.ToString().Trim();
-        datatype[2] = Session["ExchangeSegmentID"].ToString().Trim();
-        datatype[3] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
+        datatype[0] = "V";
+        datatype[1] = "V";
+        datatype[2] = "V";
+        datatype[3] = "V";
+        value[0] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim();
+        value[1] = DtFor.Value.ToString().Trim();
+        value[2] = Session["ExchangeSegmentID"].ToString().Trim();
+        value[3] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
 
 
-        ds = SQLProcedures.SelectProcedureArrDS("[Delete_ExpiryTradeGenerationFutures]", key, value, datatype);
+        ds = SQLProcedures.SelectProcedureArrDS("[Delete_ExpiryTradeGenerationFutures]", key, datatype, value);
 
         // Success is judged only by Tables[0] returning at least one row.
         if (ds.Tables[0].Rows.Count > 0)
@@ -546,8 +546,8 @@ public partial class management_expirytradegenerationFo  : System.Web.UI.Page, S
     private void SPOptDeleteCall()
     {
         string[] key = new string[9];
-        string[] value = new string[9];
         string[] datatype = new string[9];
+        string[] value = new string[9];
         key[0] = "Segment";
         key[1] = "Expirydate";
         key[2] = "MasterSegment";
@@ -557,59 +557,59 @@ public partial class management_expirytradegenerationFo  : System.Web.UI.Page, S
         key[6] = "OptionType";
         key[7] = "Expiry";
         key[8] = "Scrip";
-        value[0] = "V";
-        value[1] = "V";
-        value[2] = "V";
-        value[3] = "V";
-        value[4] = "V";
-        value[5] = "V";
-        value[6] = "V";
-        value[7] = "V";
-        value[8] = "V";
-        datatype[0] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim();
-        datatype[1] = DtFor.Value.ToString().Trim();
-        datatype[2] = Session["ExchangeSegmentID"].ToString().Trim();
-        datatype[3] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
-        datatype[4] = DdlGenerationType.SelectedItem.Value.ToString().Trim();
+        datatype[0] = "V";
+        datatype[1] = "V";
+        datatype[2] = "V";
+        datatype[3] = "V";
+        datatype[4] = "V";
+        datatype[5] = "V";
+        datatype[6] = "V";
+        datatype[7] = "V";
+        datatype[8] = "V";
+        value[0] = System.Web.HttpContext.Current.Session["usersegid"].ToString().Trim();
+        value[1] = DtFor.Value.ToString().Trim();
+        value[2] = Session["ExchangeSegmentID"].ToString().Trim();
+        value[3] = System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim();
+        value[4] = DdlGenerationType.SelectedItem.Value.ToString().Trim();
         if (rdAssetAll.Checked)
         {
-            datatype[5] = "ALL";
+            value[5] = "ALL";
         }
         else
         {
-            datatype[5] = HiddenField_Product.Value.ToString().Trim();
+            value[5] = HiddenField_Product.Value.ToString().Trim();
         }
-        // If neither option type is checked, datatype[6] stays null.
+        // If neither option type is checked, value[6] stays null.
         if (ChkOptionTypeCall.Checked && ChkOptionTypePut.Checked)
         {
-            datatype[6] = "BOTH";
+            value[6] = "BOTH";
         }
         else if (ChkOptionTypeCall.Checked && !ChkOptionTypePut.Checked)
         {
-            datatype[6] = "CALL";
+            value[6] = "CALL";
         }
         else if (!ChkOptionTypeCall.Checked && ChkOptionTypePut.Checked)
         {
-            datatype[6] = "PUT";
+            value[6] = "PUT";
         }
         if (rdbExpiryAll.Checked) // if Expiry Option All 
         {
-            datatype[7] = "ALL";
+            value[7] = "ALL";
         }
         else
         {
-            datatype[7] = txtExpiry_hidden.Text.ToString().Trim();
+            value[7] = txtExpiry_hidden.Text.ToString().Trim();
         }
         if (rdbScripAll.Checked) // if Scrip Option All 
         {
-            datatype[8] = "ALL";
+            value[8] = "ALL";
         }
         else
         {
-            datatype[8] = txtScrip_hidden.Text.ToString().Trim();
+            value[8] = txtScrip_hidden.Text.ToString().Trim();
         }
         // Unlike generate, the options delete uses one procedure for every segment.
-        ds = SQLProcedures.SelectProcedureArrDS("[Delete_ExpiryTradeGenerationOptions]", key, value, datatype);
+        ds = SQLProcedures.SelectProcedureArrDS("[Delete_ExpiryTradeGenerationOptions]", key, datatype, value);
 
         if (ds.Tables[0].Rows.Count > 0)
         {
