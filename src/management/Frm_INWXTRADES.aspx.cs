@@ -23,10 +23,6 @@ public partial class management_Frm_INWXTRADES : System.Web.UI.Page, System.Web.
     GenericStoreProcedure oGenericStoreProcedure;
     GenericMethod oGenericMethod;
 
-    #region Constant Variable Inhitition
-    #endregion
-    #region Constant Variable Inhitition
-    #endregion
     #endregion
     #region PageloadEvent
 
@@ -41,10 +37,6 @@ public partial class management_Frm_INWXTRADES : System.Web.UI.Page, System.Web.
     public string[] InputType = new string[8];
     public string[] InputValue = new string[8];
     string path = "";
-    string[] arrobj = new string[2];
-    string[] farr = new string[2];
-    string[] srrd = new string[4];
-    string[] yy1 = new string[4];
     DataTable dt1 = new DataTable();
     string stringdate = "";
     DataTable dt = new DataTable();

@@ -11,7 +11,7 @@ function EditClose() { if (parent.editwin) parent.editwin.close(); else window.c
 function makeupper() { el('txtslabcode').value = el('txtslabcode').value.toUpperCase(); }
 function disablefixedamt1() { el('txtfixedamt').disabled = el('txtrate').value != ''; }
 function disableminrate() { el('txtrate').disabled = el('txtfixedamt').value != ''; }
-function aa() {
+function CheckInsurerAndScheme() {
     if (el('txtInsurerCompany_hidden').value == '' || el('txtScheme_hidden').value == '') { alert('Please choose the insurer and the scheme'); return false; }
     return true;
 }

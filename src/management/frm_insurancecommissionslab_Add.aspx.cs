@@ -32,7 +32,7 @@ public partial class management_frm_insurancecommissionslab_Add : System.Web.UI.
        
         txtScheme.Attributes.Add("onkeyup", "show_Scheme(this,'SchemeDetail_new',event,'Scheme')");
         txtInsurerCompany.Attributes.Add("onkeyup", "InsurerCompany(this,'getCompanyByLetters',event,'Insurance-Life')");
-        btnSave.Attributes.Add("Onclick", "Javascript:return aa();");
+        btnSave.Attributes.Add("Onclick", "Javascript:return CheckInsurerAndScheme();");
         
         if (!IsPostBack)
         {
